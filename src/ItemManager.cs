@@ -142,7 +142,7 @@ public class ItemManager {
     /// <returns></returns>
     public Buff.BuffType RandomGetItem(ItemBox_obj.ItemBoxType eBoxType) {
         List<BuffItem> kBuffItemList = null;
-        if (eBoxType == ItemBox_obj.ItemBoxType.Normal) {
+        if (eBoxType == ItemBox_obj.ItemBoxType.Buff) {
             kBuffItemList = m_kNBuffList;
         }
         else if (eBoxType == ItemBox_obj.ItemBoxType.Curse) {

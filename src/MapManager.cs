@@ -64,6 +64,11 @@ public class MapManager
         return GetTileCenterPos((int)m_kStartPosList[iSeqId].x, (int)m_kStartPosList[iSeqId].y);
     }
 
+    // 튜토리얼(연습) 맵인지
+    public bool IsTrainMap() {
+        return m_pMap != null && m_pMap.name == "tuto_map";
+    }
+
     public void SetRandomSeed(int iSeed) {
         Chemi.Random.InitRandom(iSeed);
     }

@@ -48,6 +48,12 @@ public class Skill {
 		FirstCurseBoxEatChange		= 3900,	// Curse
 		SkillEnd					= 3901
     };
+
+    // 장비 효과를 보여줄 대상 (Equipment.GetEffectTarget)
+    public static class SkillTarget {
+        public const int ME = 0;
+        public const int TARGET = 1;
+    }
     private			SkillType 			m_eType;								// 스킬 종류
     private			List<float> 		m_kInitValList;							// 스킬 기본 값
     private			List<float> 		m_kAddValList;							// 스킬 증가 값

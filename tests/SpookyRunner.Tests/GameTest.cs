@@ -1,0 +1,83 @@
+// The tests' part of the host: a fresh game state for each test, the servers' stand-in in-process behind the proxy
+// setting, and frames stepped by hand.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    static StandInServer s_pServer;
+    static readonly WebProxy s_kProxy = new WebProxy();
+    protected const float FRAME_TIME = 1.0f / 30;
+
+    protected static StandInServer Server
+    {
+        get
+        {
+            if (s_pServer == null)
+            {
+                s_pServer = StandInServer.Start();
+                HttpClient.DefaultProxy = s_kProxy;
+            }
+            s_kProxy.Address = new Uri("http://127.0.0.1:" + s_pServer.WebPort);
+            return s_pServer;
+        }
+    }
+
+    protected GameTest()
+    {
+        if (MatchServerOpen()) MatchServer.GetInst().CloseSocket();
+        EngineLoop.Reset();
+        foreach (Type type in typeof(PlayerManager).Assembly.GetTypes())
+        {
+            FieldInfo pInst = type.GetField("m_pInst", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+            if (pInst != null) pInst.SetValue(null, null);
+        }
+        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "spooky-test-prefs-" + Guid.NewGuid() + ".json");
+        Scenes.Register();
+    }
+
+    static bool MatchServerOpen()
+    {
+        return typeof(MatchServer).GetField("m_pInst", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) != null;
+    }
+
+    public virtual void Dispose()
+    {
+        if (File.Exists(PlayerPrefs.path)) File.Delete(PlayerPrefs.path);
+    }
+
+    // Points the game's web host at a port where nothing listens.
+    protected static void NoServer()
+    {
+        s_kProxy.Address = new Uri("http://127.0.0.1:9");
+    }
+
+    protected static void Frames(float fSeconds)
+    {
+        for (float t = 0; t < fSeconds; t += FRAME_TIME) EngineLoop.Frame(FRAME_TIME);
+    }
+
+    // Steps frames until the condition holds (web answers arrive on other threads, so it also waits in real time).
+    protected static void RunUntil(Func<bool> condition, float fMaxSeconds = 20)
+    {
+        DateTime kLimit = DateTime.UtcNow.AddSeconds(fMaxSeconds);
+        while (!condition())
+        {
+            Assert.True(DateTime.UtcNow < kLimit, "timed out");
+            EngineLoop.Frame(FRAME_TIME);
+            System.Threading.Thread.Sleep(1);
+        }
+    }
+
+    protected static string Label(string strPath)
+    {
+        return GameObject.Find(strPath).GetComponent<UILabel>().text;
+    }
+}

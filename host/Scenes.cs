@@ -1,5 +1,5 @@
-// The scenes that Unity's editor would hold, built in code: each scene is its maker on /SceneMaker, with the panels
-// that the scene starts hidden. Everything else the code looks up is made blank by the engine stand-in.
+// The scenes that Unity's editor would hold, built in code: each scene is its maker on /SceneMaker, with the objects
+// the scene places and the panels it starts hidden. Everything else the code looks up is made blank by the engine stand-in.
 using UnityEngine;
 
 public static class Scenes
@@ -16,19 +16,68 @@ public static class Scenes
 
     public static void Register()
     {
-        EngineLoop.RegisterScene("Login", () =>
-        {
-            login_sceneMaker pMaker = Maker<login_sceneMaker>();
-            Hide(pMaker.m_pOkPanel, pMaker.m_pUpdatePanel, pMaker.m_pLogoPanel, pMaker.m_pInputBg, pMaker.m_pLoadingPanel);
-        });
-        EngineLoop.RegisterScene("SLobby", () => Maker<slobby_sceneMaker>());
-        EngineLoop.RegisterScene("Mode", () => Maker<mode_sceneMaker>());
-        EngineLoop.RegisterScene("Ready", () => Maker<ready_sceneMaker>());
-        EngineLoop.RegisterScene("Game", () => Maker<game_sceneMaker>());
-        EngineLoop.RegisterScene("Char", () => Maker<char_sceneMaker>());
-        EngineLoop.RegisterScene("Equip", () => Maker<equip_sceneMaker>());
-        EngineLoop.RegisterScene("Pet", () => Maker<pet_sceneMaker>());
-        EngineLoop.RegisterScene("Shop", () => Maker<shop_sceneMaker>());
-        EngineLoop.RegisterScene("Market", () => Maker<market_sceneMaker>());
+        EngineLoop.RegisterScene("Login", Login);
+        EngineLoop.RegisterScene("SLobby", SLobby);
+        EngineLoop.RegisterScene("Mode", Mode);
+        EngineLoop.RegisterScene("Ready", Ready);
+        EngineLoop.RegisterScene("Game", Game);
+        EngineLoop.RegisterScene("Char", Char);
+        EngineLoop.RegisterScene("Equip", Equip);
+        EngineLoop.RegisterScene("Pet", Pet);
+        EngineLoop.RegisterScene("Shop", Shop);
+        EngineLoop.RegisterScene("Market", Market);
+    }
+
+    static void Login()
+    {
+        login_sceneMaker pMaker = Maker<login_sceneMaker>();
+        Hide(pMaker.m_pOkPanel, pMaker.m_pUpdatePanel, pMaker.m_pLogoPanel, pMaker.m_pInputBg, pMaker.m_pLoadingPanel);
+    }
+
+    static void SLobby()
+    {
+        slobby_sceneMaker pMaker = Maker<slobby_sceneMaker>();
+        Hide(pMaker.m_pOkPanel);
+    }
+
+    static void Mode()
+    {
+        mode_sceneMaker pMaker = Maker<mode_sceneMaker>();
+        Hide(pMaker.m_pOkPanel);
+    }
+
+    static void Ready()
+    {
+        Maker<ready_sceneMaker>();
+    }
+
+    static void Game()
+    {
+        Maker<game_sceneMaker>();
+    }
+
+    static void Char()
+    {
+        Maker<char_sceneMaker>();
+    }
+
+    static void Equip()
+    {
+        Maker<equip_sceneMaker>();
+    }
+
+    static void Pet()
+    {
+        Maker<pet_sceneMaker>();
+    }
+
+    static void Shop()
+    {
+        Maker<shop_sceneMaker>();
+    }
+
+    static void Market()
+    {
+        Maker<market_sceneMaker>();
     }
 }

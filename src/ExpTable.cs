@@ -44,6 +44,10 @@ class ExpTable
         LoadTimeRewardTime();
         LoadWinCntRp();
         SetupGradeBadgeRange();
+        LoadPlayerExp();
+        LoadCharacterExp();
+        LoadEquipUpGold();
+        LoadPetUpGold();
     }
 
     private static ExpTable m_pInst = null;

@@ -34,7 +34,7 @@ public class mode_sceneMaker : MonoBehaviour
 	public void OnHome()
 	{
 		PlayerManager.GetInst().ClearSceneStep();
-		AutoFade.LoadLevel("Lobby", 0.3f, 0.3f, Color.black);
+		AutoFade.LoadLevel("SLobby", 0.3f, 0.3f, Color.black);
 	}
 
 	public void OpenOkPanel(string strText)

@@ -26,7 +26,7 @@ public class Fail : Exception
     public Fail(int type, string msg) : base(msg) { Type = type; }
 }
 
-public class WebServer
+public partial class WebServer
 {
     public const int StartGold = 1000, StartGem = 0, StartCharacter = 100, StartEquipCount = 3;
     // fail types the client tells apart (login_sceneMaker): 1 bad channel, 2 no such user / user exists,
@@ -56,7 +56,19 @@ public class WebServer
             ["pet/gets"] = PetGets,
             ["equip/gets"] = EquipGets,
         };
+        AddShopRoutes();
+
+        AddEquipPetRoutes();
+
+        AddRoomRoutes();
     }
+
+    // Each part of the game adds its requests to m_kIngame in a file of its own.
+    partial void AddShopRoutes();       // WebServer.Shop.cs: characters, gacha, emoticon market
+
+    partial void AddEquipPetRoutes();   // WebServer.EquipPet.cs: equipment and pets
+
+    partial void AddRoomRoutes();       // WebServer.Room.cs: matchmaking and rewards
 
     // Starts Kestrel on 127.0.0.1:port (0 = a free port) and returns the real port.
     public int Start(int port)

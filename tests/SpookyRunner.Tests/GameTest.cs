@@ -32,6 +32,13 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        Restart();
+        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "spooky-test-prefs-" + Guid.NewGuid() + ".json");
+    }
+
+    // A fresh game state, as at a new start of the game; the saved PlayerPrefs stay.
+    protected static void Restart()
+    {
         if (MatchServerOpen()) MatchServer.GetInst().CloseSocket();
         EngineLoop.Reset();
         foreach (Type type in typeof(PlayerManager).Assembly.GetTypes())
@@ -39,7 +46,6 @@ public abstract class GameTest : IDisposable
             FieldInfo pInst = type.GetField("m_pInst", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
             if (pInst != null) pInst.SetValue(null, null);
         }
-        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "spooky-test-prefs-" + Guid.NewGuid() + ".json");
         Scenes.Register();
     }
 
@@ -74,6 +80,22 @@ public abstract class GameTest : IDisposable
             EngineLoop.Frame(FRAME_TIME);
             System.Threading.Thread.Sleep(1);
         }
+    }
+
+    protected static string UniqueNick()
+    {
+        return "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    }
+
+    // A first start: the nickname typed into the Login scene registers a new player, who reaches the lobby.
+    protected static void RegisterNewPlayer(string strNick)
+    {
+        Server.ToString();
+        EngineLoop.LoadScene("Login");
+        RunUntil(() => GameObject.Find("/SceneMaker/m_pInputBg").activeSelf);
+        GameObject.Find("/SceneMaker/m_pIdInput").GetComponent<UIInput>().value = strNick;
+        GameObject.Find("/SceneMaker").SendMessage("RegistUser");
+        RunUntil(() => Application.loadedLevelName == "SLobby" && PlayerManager.GetInst().GetEquipList().Count > 0);
     }
 
     protected static string Label(string strPath)

@@ -58,7 +58,11 @@ public static class Scenes
 
     static void Char()
     {
-        Maker<char_sceneMaker>();
+        char_sceneMaker pMaker = Maker<char_sceneMaker>();
+        Transform pBox = pMaker.m_pOkPanel.transform.GetChild(1);
+        Hide(pMaker.m_pOkPanel, pMaker.m_pLoadingPanel, pBox.FindChild("OkBtn").gameObject, pBox.FindChild("CancelBtn").gameObject, pBox.FindChild("UpgradeBtn").gameObject);
+        Object.DestroyImmediate(pMaker.m_pCharThum);
+        pMaker.m_pCharThum = (GameObject)Resources.Load("Prefabs/char_thum");
     }
 
     static void Equip()
@@ -73,11 +77,15 @@ public static class Scenes
 
     static void Shop()
     {
-        Maker<shop_sceneMaker>();
+        shop_sceneMaker pMaker = Maker<shop_sceneMaker>();
+        Hide(pMaker.m_pLoadingPanel, pMaker.m_pYesNoPanel, pMaker.m_pOkPanel, pMaker.m_pPickEft.gameObject, pMaker.m_pWhiteBg, pMaker.m_pResultBg, pMaker.m_pOkBtn);
     }
 
     static void Market()
     {
-        Maker<market_sceneMaker>();
+        market_sceneMaker pMaker = Maker<market_sceneMaker>();
+        Hide(pMaker.m_pLoadingPanel, pMaker.m_pOkPanel, pMaker.m_pYesNoPanel, pMaker.m_pSpecialItem);
+        Object.DestroyImmediate(pMaker.m_pMarketContent);
+        pMaker.m_pMarketContent = (GameObject)Resources.Load("Prefabs/market_content");
     }
 }

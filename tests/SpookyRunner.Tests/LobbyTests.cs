@@ -16,6 +16,9 @@ public class LobbyTests : GameTest
 
     [Theory]
     [InlineData("OnPlay", "Mode")]
+    [InlineData("OnChar", "Char")]
+    [InlineData("OnShop", "Shop")]
+    [InlineData("OnMarket", "Market")]
     public void EachSceneOpensAndComesBack(string strHandler, string strScene)
     {
         RegisterNewPlayer(UniqueNick());

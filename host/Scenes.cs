@@ -67,12 +67,60 @@ public static class Scenes
 
     static void Equip()
     {
-        Maker<equip_sceneMaker>();
+        equip_sceneMaker pMaker = Maker<equip_sceneMaker>();
+
+        // An equipment slot: equip_equipSlot; children 0 level, 1 equipped mark, 2 selector, 3 lock (label), 4 item, 5, 6 light, 7 newBadge.
+        GameObject Slot(GameObject pObj)
+        {
+            if (pObj.GetComponent<equip_equipSlot>() == null) pObj.AddComponent<equip_equipSlot>();
+            for (int i = 0; i < 7; i++) pObj.transform.GetChild(i);
+            pObj.transform.Find("newBadge");
+            foreach (int i in new[] { 1, 2, 3, 5, 6, 7 }) pObj.transform.GetChild(i).gameObject.SetActive(false);
+            return pObj;
+        }
+
+        Object.DestroyImmediate(pMaker.m_pEquipSlot);
+        pMaker.m_pEquipSlot = Slot((GameObject)Resources.Load("Prefabs/equipSlot"));
+        string[] kSlotNames = { "COpen", "BOpen", "AOpen", "SOpen" };
+        for (int i = 0; i < pMaker.m_pEquipedSlot.Length; i++)
+        {
+            GameObject pSlot = Slot(pMaker.m_pEquipedSlot[i]);
+            pSlot.name = kSlotNames[i];
+            pSlot.GetComponent<equip_equipSlot>().m_iSlotNum = i;
+            pSlot.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => pMaker.OnEquipedSlotClick(pSlot)));
+        }
+        Slot(pMaker.m_pEquipSetPanel1.transform.GetChild(1).GetChild(3).gameObject);
+        Slot(pMaker.m_pEquipSetPanel2.transform.GetChild(1).GetChild(3).gameObject);
+        Slot(pMaker.m_pOkPanel.transform.Find("equipSlot").gameObject);
+
+        // The upgrade panel's target and material slots and their effect: light, move, fade out, then the result.
+        foreach (GameObject pSlot in new[] { pMaker.m_pTargetSlot, pMaker.m_pMaterialSlot })
+            Slot(pSlot).transform.SetParent(pMaker.m_pUpgradePanel.transform, false);
+        EventDelegate.Add(pMaker.m_pTargetSlot.transform.GetChild(6).GetComponent<TweenAlpha>().onFinished, pMaker.ShowUpgradeEffect_LightEnd);
+        EventDelegate.Add(pMaker.m_pTargetSlot.GetComponent<TweenPosition>().onFinished, pMaker.ShowUpgradeEffect_MoveEnd);
+        EventDelegate.Add(pMaker.m_pTargetSlot.GetComponent<TweenAlpha>().onFinished, pMaker.ShowUpgradeEffect_FadeOutEnd);
+
+        Transform pOk = pMaker.m_pOkPanel.transform;
+        Hide(pOk.Find("result").gameObject, pOk.Find("equipSlot").gameObject, pOk.Find("upgradeResult").gameObject);
+        Hide(pMaker.m_pEquipSetPanel1, pMaker.m_pEquipSetPanel2, pMaker.m_pUpgradePanel, pMaker.m_pEquipSellPanel, pMaker.m_pOkPanel, pMaker.m_pLoadingPanel);
     }
 
     static void Pet()
     {
-        Maker<pet_sceneMaker>();
+        pet_sceneMaker pMaker = Maker<pet_sceneMaker>();
+
+        // A pet slot: pet_petSlot; children level, pet, equip, price (label), select; the marks start hidden.
+        GameObject Slot(GameObject pObj)
+        {
+            if (pObj.GetComponent<pet_petSlot>() == null) pObj.AddComponent<pet_petSlot>();
+            foreach (string strChild in new[] { "equip", "price", "select" }) pObj.transform.Find(strChild).gameObject.SetActive(false);
+            return pObj;
+        }
+
+        Object.DestroyImmediate(pMaker.m_pPetSlot);
+        pMaker.m_pPetSlot = Slot((GameObject)Resources.Load("Prefabs/petSlot"));
+        Slot(pMaker.m_pCurPetSlot);
+        Hide(pMaker.m_pSellDialog.gameObject, pMaker.m_pLoadingPanel, pMaker.m_pOkPanel);
     }
 
     static void Shop()

@@ -19,6 +19,8 @@ public class LobbyTests : GameTest
     [InlineData("OnChar", "Char")]
     [InlineData("OnShop", "Shop")]
     [InlineData("OnMarket", "Market")]
+    [InlineData("OnEquip", "Equip")]
+    [InlineData("OnPet", "Pet")]
     public void EachSceneOpensAndComesBack(string strHandler, string strScene)
     {
         RegisterNewPlayer(UniqueNick());

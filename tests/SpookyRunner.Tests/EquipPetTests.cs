@@ -96,7 +96,7 @@ public class EquipPetTests : GameTest
     public void PetBuyLevelUpMountAndSell()
     {
         RegisterNewPlayer(UniqueNick());
-        Me.Gold = 3000;
+        Me.Gold = 3000;   // 서버의 골드: 구매와 레벨업 둘 다 되게
         Open("OnPet");
         Tap(Item(0));
         Call("UpgradeBtnClick");

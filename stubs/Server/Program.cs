@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the web server (WebServer.cs) and, later, the match server.
+// Stand-in for the game's servers: the web server (WebServer.cs) and the match server (MatchServer.cs).
 // All state is in memory; it listens on 127.0.0.1 only. Tables are read from src/Resources/Csv.
 //   dotnet run --project stubs/Server [-- <webPort> [<csvDir>]]
 using System;
@@ -10,23 +10,26 @@ public class StandInServer
 {
     public const int DefaultWebPort = 5080;
 
-    public int WebPort;
+    public int WebPort, MatchPort;
     public readonly Players Players = new Players();
     public readonly Tables Tables;
     WebServer m_web;
+    internal MatchServer m_match;
 
     StandInServer(string csvDir) { Tables = new Tables(csvDir ?? Tables.FindCsvDir()); }
 
-    // port 0 = a free port; WebPort holds the real one afterwards.
-    public static StandInServer Start(int webPort = 0, string csvDir = null)
+    // port 0 = a free port; WebPort and MatchPort hold the real ones afterwards.
+    public static StandInServer Start(int webPort = 0, string csvDir = null, int matchPort = 0)
     {
         StandInServer s = new StandInServer(csvDir);
         s.m_web = new WebServer(s);
         s.WebPort = s.m_web.Start(webPort);
+        s.m_match = new MatchServer(s.Players);
+        s.MatchPort = s.m_match.Start(matchPort);
         return s;
     }
 
-    public void Stop() { m_web.Stop(); }
+    public void Stop() { m_web.Stop(); m_match.Stop(); }
 
     public void WaitForShutdown() { m_web.WaitForShutdown(); }
 }
@@ -41,6 +44,7 @@ namespace StandIn
             StandInServer server = StandInServer.Start(port, args.Length > 1 ? args[1] : null);
             Console.WriteLine("tables: " + (server.Tables.Dir ?? "(not found)"));
             Console.WriteLine("web port: " + server.WebPort + "  (http_proxy=http://127.0.0.1:" + server.WebPort + ")");
+            Console.WriteLine("match port: " + server.MatchPort + "  (room/join gives it)");
             server.WaitForShutdown();
         }
     }

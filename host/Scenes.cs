@@ -43,17 +43,37 @@ public static class Scenes
     static void Mode()
     {
         mode_sceneMaker pMaker = Maker<mode_sceneMaker>();
-        Hide(pMaker.m_pOkPanel);
+        mode_quickStartBtn pQuickStart = pMaker.transform.Find("QuickStartBtn").gameObject.AddComponent<mode_quickStartBtn>();
+        Hide(pMaker.m_pOkPanel, pQuickStart.m_pLoadingPanel);
     }
 
+    // The Ready room: the roster's 4 slots, the chat's label rows, the Play button (Play, for the master) and ready items.
     static void Ready()
     {
-        Maker<ready_sceneMaker>();
+        ready_sceneMaker pMaker = Maker<ready_sceneMaker>();
+        for (int i = 0; i < 4; i++) pMaker.m_pGrid.GetChild(i).gameObject.AddComponent<char_charSlot>();
+        for (int i = 0; i < 4; i++) pMaker.m_pChatGrid.GetChild(i).GetComponent<UILabel>();
+
+        pMaker.m_pPlayBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(pMaker, "Play"));
+        pMaker.m_pPlayBtn.transform.GetChild(0).name = "Background";    // the button's sprite, child 0
+        ready_readyBtn pReadyBtn = pMaker.m_pPlayBtn.AddComponent<ready_readyBtn>();
+        Object.DestroyImmediate(pReadyBtn.m_pLoadingPanel);
+        pReadyBtn.m_pLoadingPanel = pMaker.m_pLoadingPanel;
+
+        ReadyItem.ItemType[] kItems = { ReadyItem.ItemType.RandomItemGet, ReadyItem.ItemType.HPMaxPlus10, ReadyItem.ItemType.FullSP };
+        for (int i = 0; i < kItems.Length; i++)
+        {
+            GameObject pItem = pMaker.transform.Find("Items/" + i).gameObject;
+            pItem.AddComponent<UIToggle>();
+            pItem.AddComponent<ready_itemBtn>().m_eItemType = kItems[i];
+        }
+        Hide(pMaker.m_pLoadingPanel, pMaker.m_pOkPanel);
     }
 
     static void Game()
     {
-        Maker<game_sceneMaker>();
+        game_sceneMaker pMaker = Maker<game_sceneMaker>();
+        Hide(pMaker.m_pResultPanel.gameObject, pMaker.m_pOkPanel, pMaker.m_pTutorialPanel, pMaker.m_pUIExplain);
     }
 
     static void Char()

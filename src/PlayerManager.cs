@@ -52,7 +52,7 @@ public class PlayerManager
 	private int m_iOldExp;
 	private int m_iOldExpMax;
 	private int m_iOldLevel;
-	public string m_strNationCode;
+	public string m_strNationCode = string.Empty;
 
 	private List<string> m_kPageStepList;
 	private int m_iRewardExp;

@@ -64,6 +64,7 @@ public class mode_quickStartBtn : MonoBehaviour
 		int iCurCount = int.Parse(pMatchData["userCnt"].GetValue().ToString());
 
 
+		MatchServer.GetInst().m_isPingCheck = true;
 		MatchServer.GetInst().Connect(strIP, iPort);
 
 		print(strIP + ":" + iPort);

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-public class mode_sceneMaker : MonoBehaviour
+// 빠른 시작의 매치 서버 콜백(Connected, FullRoomError, ConnectionFail)은 로비의 것을 물려받는다.
+public class mode_sceneMaker : slobby_sceneMaker
 {
 	public GameObject m_pOkPanel;
 

@@ -1,14 +1,17 @@
 // Stand-in for the game's match server (the TCP server that room/join names): frames `<length>:<json>` both ways,
 // the length counting the JSON's characters (UTF-16 units), as the client's MatchServer.Send and Update count them.
-// Rooms of up to 4 humans (the bots are the clients' own, MatchServer.AddBot):
-//   ping -> res:ping                      match {ticket, brief} -> res:match {data:{users:[{srl,brief}]}} to the
-//   bc -> evt:bc {userSrl, data} to the     joiner (the first user is the master), evt:match {srl,brief} to the others
-//     others                              start {share} -> evt:start {<srl>:{share}} to all, each user's share
-//   sync {share} -> kept as the sender's latest input
-//   standby -> once every human has sent it, evt:sync {<srl>:{ddt,share}} every 100 ms with each human's latest input
-//   end -> res:end {data:{rewardSrl}}; the syncs stop once every human has ended
-//   a closed socket -> evt:out {outUserSrl} to the others
-// heartbeat and anything else are ignored.
+// Rooms of up to 4 humans; the bots are the clients' own (MatchServer.AddBot). Messages:
+//   ping                 -> res:ping
+//   match {ticket,brief} -> res:match {data:{users:[{srl,brief}]}} to the joiner (users[0] is the room's master),
+//                           evt:match {srl,brief} to the others; the joiner goes into the first room not started
+//   bc {...}             -> evt:bc {userSrl, data:{...}} to the others
+//   start {share}        -> evt:start {<srl>:{share}} to all, with each user's share ({} for those who sent none)
+//   sync {share}         -> kept as the sender's latest input (the movement message, sent by Unit)
+//   standby              -> once every human has sent it, evt:sync {<srl>:{ddt,share}} every 100 ms to all, with each
+//                           human's latest input; the syncs stop once every human has sent end
+//   end {rank,...}       -> res:end {data:{rewardSrl}}; Results keeps the end under that srl (for room/reward)
+//   a closed socket      -> evt:out {outUserSrl} to the others
+// heartbeat and anything else are ignored. Lock on this object around every use of Results.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +47,7 @@ public class MatchServer
     readonly Players m_players;
     readonly List<Room> m_kRooms = new List<Room>();
     readonly List<Client> m_kClients = new List<Client>();
-    // rewardSrl -> the player's srl and the end's ref (rank, remainHp, sec, acquireSp, killCnt)
+    // rewardSrl -> the player's srl and the end's ref {rank, remainHp, sec, acquireSp, killCnt}
     public readonly Dictionary<string, KeyValuePair<string, JsonNode>> Results = new Dictionary<string, KeyValuePair<string, JsonNode>>();
     TcpListener m_listener;
 

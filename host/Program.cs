@@ -53,7 +53,12 @@ public static class Program
             switch (kWords[0])
             {
                 case "call": GameObject.Find("/SceneMaker").SendMessage(strArg, strRest); break;
-                case "tap": GameObject.Find(strArg).SendMessage("OnClick"); break;
+                case "tap":
+                    GameObject pButton = GameObject.Find(strArg);
+                    BoxCollider[] kColliders = pButton.GetComponents<BoxCollider>();
+                    if (kColliders.Length > 0 && !kColliders[0].enabled) Console.WriteLine(strArg + " is disabled");
+                    else pButton.SendMessage("OnClick");
+                    break;
                 case "type":
                     if (strArg == "keyboard") { TouchScreenKeyboard.current.text = strRest; TouchScreenKeyboard.current.done = true; }
                     else GameObject.Find(strArg).GetComponent<UIInput>().value = strRest ?? "";

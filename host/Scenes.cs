@@ -43,41 +43,117 @@ public static class Scenes
     static void Mode()
     {
         mode_sceneMaker pMaker = Maker<mode_sceneMaker>();
-        Hide(pMaker.m_pOkPanel);
+        mode_quickStartBtn pQuickStart = pMaker.transform.Find("QuickStartBtn").gameObject.AddComponent<mode_quickStartBtn>();
+        Hide(pMaker.m_pOkPanel, pQuickStart.m_pLoadingPanel);
     }
 
+    // The Ready room: the roster's 4 slots, the chat's label rows, the Play button (Play, for the master) and ready items.
     static void Ready()
     {
-        Maker<ready_sceneMaker>();
+        ready_sceneMaker pMaker = Maker<ready_sceneMaker>();
+        for (int i = 0; i < 4; i++) pMaker.m_pGrid.GetChild(i).gameObject.AddComponent<char_charSlot>();
+        for (int i = 0; i < 4; i++) pMaker.m_pChatGrid.GetChild(i).GetComponent<UILabel>();
+
+        pMaker.m_pPlayBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(pMaker, "Play"));
+        pMaker.m_pPlayBtn.transform.GetChild(0).name = "Background";    // the button's sprite, child 0
+        ready_readyBtn pReadyBtn = pMaker.m_pPlayBtn.AddComponent<ready_readyBtn>();
+        Object.DestroyImmediate(pReadyBtn.m_pLoadingPanel);
+        pReadyBtn.m_pLoadingPanel = pMaker.m_pLoadingPanel;
+
+        ReadyItem.ItemType[] kItems = { ReadyItem.ItemType.RandomItemGet, ReadyItem.ItemType.HPMaxPlus10, ReadyItem.ItemType.FullSP };
+        for (int i = 0; i < kItems.Length; i++)
+        {
+            GameObject pItem = pMaker.transform.Find("Items/" + i).gameObject;
+            pItem.AddComponent<UIToggle>();
+            pItem.AddComponent<ready_itemBtn>().m_eItemType = kItems[i];
+        }
+        Hide(pMaker.m_pLoadingPanel, pMaker.m_pOkPanel);
     }
 
     static void Game()
     {
-        Maker<game_sceneMaker>();
+        game_sceneMaker pMaker = Maker<game_sceneMaker>();
+        Hide(pMaker.m_pResultPanel.gameObject, pMaker.m_pOkPanel, pMaker.m_pTutorialPanel, pMaker.m_pUIExplain);
     }
 
     static void Char()
     {
-        Maker<char_sceneMaker>();
+        char_sceneMaker pMaker = Maker<char_sceneMaker>();
+        Transform pBox = pMaker.m_pOkPanel.transform.GetChild(1);
+        Hide(pMaker.m_pOkPanel, pMaker.m_pLoadingPanel, pBox.FindChild("OkBtn").gameObject, pBox.FindChild("CancelBtn").gameObject, pBox.FindChild("UpgradeBtn").gameObject);
+        Object.DestroyImmediate(pMaker.m_pCharThum);
+        pMaker.m_pCharThum = (GameObject)Resources.Load("Prefabs/char_thum");
     }
 
     static void Equip()
     {
-        Maker<equip_sceneMaker>();
+        equip_sceneMaker pMaker = Maker<equip_sceneMaker>();
+
+        // An equipment slot: equip_equipSlot; children 0 level, 1 equipped mark, 2 selector, 3 lock (label), 4 item, 5, 6 light, 7 newBadge.
+        GameObject Slot(GameObject pObj)
+        {
+            if (pObj.GetComponent<equip_equipSlot>() == null) pObj.AddComponent<equip_equipSlot>();
+            for (int i = 0; i < 7; i++) pObj.transform.GetChild(i);
+            pObj.transform.Find("newBadge");
+            foreach (int i in new[] { 1, 2, 3, 5, 6, 7 }) pObj.transform.GetChild(i).gameObject.SetActive(false);
+            return pObj;
+        }
+
+        Object.DestroyImmediate(pMaker.m_pEquipSlot);
+        pMaker.m_pEquipSlot = Slot((GameObject)Resources.Load("Prefabs/equipSlot"));
+        string[] kSlotNames = { "COpen", "BOpen", "AOpen", "SOpen" };
+        for (int i = 0; i < pMaker.m_pEquipedSlot.Length; i++)
+        {
+            GameObject pSlot = Slot(pMaker.m_pEquipedSlot[i]);
+            pSlot.name = kSlotNames[i];
+            pSlot.GetComponent<equip_equipSlot>().m_iSlotNum = i;
+            pSlot.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => pMaker.OnEquipedSlotClick(pSlot)));
+        }
+        Slot(pMaker.m_pEquipSetPanel1.transform.GetChild(1).GetChild(3).gameObject);
+        Slot(pMaker.m_pEquipSetPanel2.transform.GetChild(1).GetChild(3).gameObject);
+        Slot(pMaker.m_pOkPanel.transform.Find("equipSlot").gameObject);
+
+        // The upgrade panel's target and material slots and their effect: light, move, fade out, then the result.
+        foreach (GameObject pSlot in new[] { pMaker.m_pTargetSlot, pMaker.m_pMaterialSlot })
+            Slot(pSlot).transform.SetParent(pMaker.m_pUpgradePanel.transform, false);
+        EventDelegate.Add(pMaker.m_pTargetSlot.transform.GetChild(6).GetComponent<TweenAlpha>().onFinished, pMaker.ShowUpgradeEffect_LightEnd);
+        EventDelegate.Add(pMaker.m_pTargetSlot.GetComponent<TweenPosition>().onFinished, pMaker.ShowUpgradeEffect_MoveEnd);
+        EventDelegate.Add(pMaker.m_pTargetSlot.GetComponent<TweenAlpha>().onFinished, pMaker.ShowUpgradeEffect_FadeOutEnd);
+
+        Transform pOk = pMaker.m_pOkPanel.transform;
+        Hide(pOk.Find("result").gameObject, pOk.Find("equipSlot").gameObject, pOk.Find("upgradeResult").gameObject);
+        Hide(pMaker.m_pEquipSetPanel1, pMaker.m_pEquipSetPanel2, pMaker.m_pUpgradePanel, pMaker.m_pEquipSellPanel, pMaker.m_pOkPanel, pMaker.m_pLoadingPanel);
     }
 
     static void Pet()
     {
-        Maker<pet_sceneMaker>();
+        pet_sceneMaker pMaker = Maker<pet_sceneMaker>();
+
+        // A pet slot: pet_petSlot; children level, pet, equip, price (label), select; the marks start hidden.
+        GameObject Slot(GameObject pObj)
+        {
+            if (pObj.GetComponent<pet_petSlot>() == null) pObj.AddComponent<pet_petSlot>();
+            foreach (string strChild in new[] { "equip", "price", "select" }) pObj.transform.Find(strChild).gameObject.SetActive(false);
+            return pObj;
+        }
+
+        Object.DestroyImmediate(pMaker.m_pPetSlot);
+        pMaker.m_pPetSlot = Slot((GameObject)Resources.Load("Prefabs/petSlot"));
+        Slot(pMaker.m_pCurPetSlot);
+        Hide(pMaker.m_pSellDialog.gameObject, pMaker.m_pLoadingPanel, pMaker.m_pOkPanel);
     }
 
     static void Shop()
     {
-        Maker<shop_sceneMaker>();
+        shop_sceneMaker pMaker = Maker<shop_sceneMaker>();
+        Hide(pMaker.m_pLoadingPanel, pMaker.m_pYesNoPanel, pMaker.m_pOkPanel, pMaker.m_pPickEft.gameObject, pMaker.m_pWhiteBg, pMaker.m_pResultBg, pMaker.m_pOkBtn);
     }
 
     static void Market()
     {
-        Maker<market_sceneMaker>();
+        market_sceneMaker pMaker = Maker<market_sceneMaker>();
+        Hide(pMaker.m_pLoadingPanel, pMaker.m_pOkPanel, pMaker.m_pYesNoPanel, pMaker.m_pSpecialItem);
+        Object.DestroyImmediate(pMaker.m_pMarketContent);
+        pMaker.m_pMarketContent = (GameObject)Resources.Load("Prefabs/market_content");
     }
 }

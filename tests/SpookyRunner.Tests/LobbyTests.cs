@@ -16,6 +16,11 @@ public class LobbyTests : GameTest
 
     [Theory]
     [InlineData("OnPlay", "Mode")]
+    [InlineData("OnChar", "Char")]
+    [InlineData("OnShop", "Shop")]
+    [InlineData("OnMarket", "Market")]
+    [InlineData("OnEquip", "Equip")]
+    [InlineData("OnPet", "Pet")]
     public void EachSceneOpensAndComesBack(string strHandler, string strScene)
     {
         RegisterNewPlayer(UniqueNick());

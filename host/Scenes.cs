@@ -70,10 +70,18 @@ public static class Scenes
         Hide(pMaker.m_pLoadingPanel, pMaker.m_pOkPanel);
     }
 
+    // The Game scene: the equipment/ready-item explain popups (each back to its queue when its tween ends).
     static void Game()
     {
         game_sceneMaker pMaker = Maker<game_sceneMaker>();
-        Hide(pMaker.m_pResultPanel.gameObject, pMaker.m_pOkPanel, pMaker.m_pTutorialPanel, pMaker.m_pUIExplain);
+        foreach (GameObject pExplain in pMaker.m_pEquipExplains)
+        {
+            game_equipExplain pGee = pExplain.AddComponent<game_equipExplain>();
+            pExplain.transform.Find("equipSlot").gameObject.AddComponent<equip_equipSlot>();
+            pExplain.transform.Find("ItemBtn").gameObject.AddComponent<ready_itemBtn>();
+            pExplain.GetComponent<TweenPosition>().onFinished.Add(new EventDelegate(pGee, "OnFinished"));
+        }
+        Hide(pMaker.m_pResultPanel.gameObject, pMaker.m_pOkPanel, pMaker.m_pTutorialPanel, pMaker.m_pUIExplain, pMaker.m_pScoreBtn);
     }
 
     static void Char()

@@ -176,10 +176,9 @@ public class Unit : MonoBehaviour
 		return kTargetPos;
 	}
 
-	// 한 틱 움직인 위치를 계산한다 : 벽이면 타일 모서리 방향으로 미끄러지거나 멈춘다
+	// 보낼 쪽(내 캐릭터, 컴퓨터)이 한 틱 움직인 위치를 계산한다 : 벽이면 타일 모서리 방향으로 미끄러지거나 멈춘다
 	public void RecvSingleData(Vector3 kTargetPos, Vector3 kDir, int iDdt)
 	{
-		m_kStartSinglePos = m_kStartNetPos;
 		if (m_isOut || m_bStun || m_isMovingLock || kDir == Vector3.zero)
 			return;
 
@@ -198,10 +197,10 @@ public class Unit : MonoBehaviour
 		foreach (Vector3 kTry in kTryList)
 		{
 			int iX, iY;
-			MapManager.GetInst().GetIsoTilePos(m_kStartNetPos + kTry, out iX, out iY);
+			MapManager.GetInst().GetIsoTilePos(m_kStartSinglePos + kTry, out iX, out iY);
 			if (kTry != Vector3.zero && MapManager.GetInst().IsWay(iX, iY))
 			{
-				m_kStartSinglePos = m_kStartNetPos + kTry;
+				m_kStartSinglePos += kTry;
 				return;
 			}
 		}

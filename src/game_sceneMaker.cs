@@ -654,7 +654,7 @@ public class game_sceneMaker : MonoBehaviour
 
 			SoundManager.GetSingleton().PlayShot("snd_lose");
 			if( !Tutorial.GetInst().IsEnable())
-				StartCoroutine(ShowGameOverUI(3.0f, false, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iGoldAdder));
+				StartCoroutine(ShowGameOverUI(3.0f, false, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iKillCnt));
 		}
 		else if (m_pMe.m_isOut == false && iNormalCount == 1)
 		{
@@ -669,7 +669,7 @@ public class game_sceneMaker : MonoBehaviour
 
 			SoundManager.GetSingleton().PlayShot("snd_win");
 			if (!Tutorial.GetInst().IsEnable())
-				StartCoroutine(ShowGameOverUI(3.0f, true, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iGoldAdder));
+				StartCoroutine(ShowGameOverUI(3.0f, true, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iKillCnt));
 			else
 				Tutorial.GetInst().GameResult();
 		}

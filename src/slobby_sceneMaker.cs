@@ -15,6 +15,8 @@ public class slobby_sceneMaker : MonoBehaviour
 	{
 		PlayerManager.GetInst().ClearSceneStep();
 		PlayerManager.GetInst().PushSceneStep("SLobby");
+		PlayerManager.GetInst().GoldAdderCalc();		// 게임 보상 등으로 받은 골드
+		PlayerManager.GetInst().SingleGame = false;		// 사람이 다 나가 혼자 끝낸 게임은 끝났다
 		PlayerManager.GetInst().RefreshStatusBar();
 
 		if (m_strLoadedTicket != PlayerManager.GetInst().GetTicket())

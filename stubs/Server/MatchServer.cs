@@ -8,10 +8,11 @@
 //   start {share}        -> evt:start {<srl>:{share}} to all, with each user's share ({} for those who sent none)
 //   sync {share}         -> kept as the sender's latest input (the movement message, sent by Unit)
 //   standby              -> once every human has sent it, evt:sync {<srl>:{ddt,share}} every 100 ms to all, with each
-//                           human's latest input; the syncs stop once every human has sent end
+//                           human's latest input; the syncs stop once every human has sent end, or after the
+//                           sync that follows an evt:out leaving one human (who finishes it as a single game)
 //   end {rank,...}       -> res:end {data:{rewardSrl}}; Results keeps the end under that srl (for room/reward)
 //   a closed socket      -> evt:out {outUserSrl} to the others
-// heartbeat and anything else are ignored. Lock on this object around every use of Results.
+// heartbeat and anything else are ignored. Results is read by the web server's threads (room/reward).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +41,7 @@ public class MatchServer
     class Room
     {
         public readonly List<Client> Users = new List<Client>();
-        public bool IsStarted, IsOver;
+        public bool IsStarted, IsOver, IsLeft;
         public Timer Sync;
     }
 
@@ -48,7 +49,7 @@ public class MatchServer
     readonly List<Room> m_kRooms = new List<Room>();
     readonly List<Client> m_kClients = new List<Client>();
     // rewardSrl -> the player's srl and the end's ref {rank, remainHp, sec, acquireSp, killCnt}
-    public readonly Dictionary<string, KeyValuePair<string, JsonNode>> Results = new Dictionary<string, KeyValuePair<string, JsonNode>>();
+    public readonly System.Collections.Concurrent.ConcurrentDictionary<string, KeyValuePair<string, JsonNode>> Results = new System.Collections.Concurrent.ConcurrentDictionary<string, KeyValuePair<string, JsonNode>>();
     TcpListener m_listener;
 
     public MatchServer(Players players) { m_players = players; }
@@ -214,7 +215,8 @@ public class MatchServer
         foreach (Client o in pRoom.Users)
             if (o.Input != null) kInputs[o.Srl] = new JsonObject { ["ddt"] = SyncMs, ["share"] = Copy(o.Input) };
         foreach (Client o in pRoom.Users) Send(o, Msg("evt:sync", Copy(kInputs)));
-        if (pRoom.Users.All(o => o.IsEnded)) Over(pRoom);
+        // once no other human is left the client finishes the round as a single game, after this last sync
+        if (pRoom.Users.All(o => o.IsEnded) || pRoom.IsLeft && pRoom.Users.Count < 2) Over(pRoom);
     }
 
     static void Over(Room pRoom)
@@ -230,6 +232,7 @@ public class MatchServer
         Room pRoom = c.Room;
         if (pRoom == null || !pRoom.Users.Remove(c)) return;
         foreach (Client o in pRoom.Users) Send(o, Msg("evt:out", new JsonObject { ["outUserSrl"] = c.Srl }));
+        pRoom.IsLeft = pRoom.IsStarted;
         if (pRoom.Users.Count > 0) CheckStandby(pRoom);
         else
         {

@@ -20,10 +20,15 @@ public class Unit : MonoBehaviour
 
 	public game_sceneMaker	m_pGameScene;
 	public User				m_pUser;
+	[System.NonSerialized]	// 이하 다섯은 게임 씬이 정한다 (프리팹에 없음)
 	public CNJoystick		m_pJoyStick;
+	[System.NonSerialized]
 	public tk2dTileMap		m_pTileMap;
+	[System.NonSerialized]
 	public UIProgressBar	m_pStatusHPBar;
+	[System.NonSerialized]
 	public UILabel			m_pStatusNameLabel;
+	[System.NonSerialized]
 	public tk2dSprite		m_pShadow;
 	public tk2dSprite		m_pLeftIcon;
 	public tk2dTextMesh		m_strNameLabel;

@@ -139,16 +139,13 @@ public class RoundTests : GameTest
         MapManager.GetInst().GetIsoTilePos(Me.m_kStartNetPos, out iX, out iY);
         Assert.Equal(1, iX);
         Assert.True(MapManager.GetInst().IsWay(iX, iY));
-        Assert.Equal(0, Me.GetAcquireSp());
 
-        Me.OffsetSp(30);
-        CNJoystick.SetInput(1, 0);
-        Vector3 kFrom = Me.m_kStartNetPos;
-        Wait(0.5f);
-        CNJoystick.SetInput(0, 0);
-        Wait(0.3f);
-        Assert.Equal(30, Me.GetAcquireSp());
-        Assert.InRange(Me.m_kStartNetPos.x - kFrom.x, 1.2f, 2.2f);    // 3 a second, not 2
+        Me.OffsetSp(5);
+        CNJoystick.SetInput(1, 0);      // pushed to the end: a sprint while the SP lasts (half a second)
+        SmoothMoves.BoneAnimation pAni = Me.GetComponent<SmoothMoves.BoneAnimation>();
+        RunUntil(() => pAni.clip == "run");
+        RunUntil(() => pAni.clip == "walk");
+        Assert.Equal(5, Me.GetAcquireSp());
     }
 
     [Fact]

@@ -1,6 +1,9 @@
 // Stand-in for Unity's value types and services (Vector2/3, Quaternion, Color, Mathf, Random, Debug, Time, Input,
 // Application, Screen, PlayerPrefs, Resources, TextAsset, WWW, and the plain components Camera, Renderer, colliders,
 // ParticleSystem). PlayerPrefs persist to a file; Resources read src/Resources beside the assembly; WWW is a real GET.
+// A `.prefab` is plain text, one game component a line: `Class [field=value ...]`. The words after the class name set
+// that component's public fields, as the inspector would (an enum value by name, a number, true/false), e.g.
+// Maps/obj/curseBox.prefab: `ItemBox_obj m_eBoxType=Curse`.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -237,7 +240,7 @@ namespace UnityEngine
     }
 
     // Resources.Load from src/Resources beside the assembly: .csv/.txt give a TextAsset, .prefab (one game component
-    // class name a line) a template object with those components, anything else a blank placeholder object.
+    // a line, with the public fields it sets) a template object with those components, anything else a blank placeholder.
     public static class Resources
     {
         static readonly Dictionary<string, Object> s_kCache = new Dictionary<string, Object>();
@@ -262,7 +265,18 @@ namespace UnityEngine
                 GameObject pTemplate = new GameObject(Path.GetFileName(path), true);
                 if (File.Exists(strFile + ".prefab"))
                     foreach (string strLine in File.ReadAllLines(strFile + ".prefab"))
-                        if (strLine.Trim().Length > 0) pTemplate.AddComponent(FindType(strLine.Trim()));
+                    {
+                        string[] kWords = strLine.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (kWords.Length == 0) continue;
+                        Component pComp = pTemplate.AddComponent(FindType(kWords[0]));
+                        for (int i = 1; i < kWords.Length; i++)
+                        {
+                            string[] kSet = kWords[i].Split('=');
+                            System.Reflection.FieldInfo pField = pComp.GetType().GetField(kSet[0]);
+                            pField.SetValue(pComp, pField.FieldType.IsEnum ? Enum.Parse(pField.FieldType, kSet[1])
+                                : Convert.ChangeType(kSet[1], pField.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                        }
+                    }
                 tk2dTileMap.LoadMapFile(pTemplate, strFile + ".map");
                 pAsset = pTemplate;
             }

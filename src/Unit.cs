@@ -17,6 +17,7 @@ public class Unit : MonoBehaviour
 	const float		TAGGER_HP_PER_SEC	= 5.0f;		// 술래는 시간이 지나면 HP가 줄어든다
 	const float		TAG_RANGE			= 0.4f;		// 술래가 이 거리 안에 닿으면 술래가 넘어간다
 	const float		TAG_STUN_TIME		= 2.0f;		// 잡혀서 술래가 된 유닛은 잠시 기절
+	const float		SHOW_TIME			= 2.0f;		// 이모티콘, 장비 효과를 보여주는 시간
 
 	public game_sceneMaker	m_pGameScene;
 	public User				m_pUser;
@@ -33,6 +34,7 @@ public class Unit : MonoBehaviour
 	public tk2dSprite		m_pLeftIcon;
 	public tk2dTextMesh		m_strNameLabel;
 	public tk2dUIProgressBar m_pMiniHpBar;
+	public tk2dSprite		m_pEmoticon;
 
 	public Vector3			m_kStartNetPos;
 	public Vector3			m_kStartSinglePos;
@@ -57,6 +59,12 @@ public class Unit : MonoBehaviour
 	bool					m_isRun;
 	float					m_fNetDeldu = 0.1f;
 	public bool				m_bItemUsePress;
+	bool					m_isLockItemUse;
+	int						m_iEmoticonId;
+	float					m_fEmoticonTime;
+	game_equipEffect		m_pEquipEffect;
+	float					m_fEquipShowTime;
+	public int				m_iKeyCount = 1;	// 워프 열쇠 : 워프 한 번에 하나
 	public Buff				m_kOwnItem;
 	public bool				m_isEatCurseBox;
 	[System.NonSerialized]
@@ -77,7 +85,16 @@ public class Unit : MonoBehaviour
 		m_fSp		= 0.0f;
 
 		m_strNameLabel.text = m_pUser.m_strId;
+		m_pEmoticon.gameObject.SetActive(false);
 		RefreshHpBar();
+
+		// 레디 화면에서 산 아이템 (방어막은 막을 때 쓴다)
+		foreach (ReadyItem pItem in m_pUser.m_kReadyItemList.ToArray())
+		{
+			ReadyItem.ItemType eType = pItem.GetItemType();
+			if (eType != ReadyItem.ItemType.DefenceDebuff && eType != ReadyItem.ItemType.DefenceTrap && eType != ReadyItem.ItemType.DefenceChange)
+				m_pUser.ReadyItemActive(eType);
+		}
 		UpdateIconState();
 		AnimationUpdate(Vector3.zero);
 
@@ -103,6 +120,8 @@ public class Unit : MonoBehaviour
 		pShare.Add(new JsonBooleanValue("skill2", false));
 		pShare.Add(new JsonBooleanValue("itemUse", m_bItemUsePress));
 		m_bItemUsePress = false;
+		pShare.Add(new JsonNumericValue("emoticonUse", m_iEmoticonId));
+		m_iEmoticonId = 0;
 		JsonArrayCollection pPos = new JsonArrayCollection("pos");
 		pPos.Add(new JsonNumericValue(m_kStartSinglePos.x));
 		pPos.Add(new JsonNumericValue(m_kStartSinglePos.y));
@@ -140,11 +159,22 @@ public class Unit : MonoBehaviour
 			m_isRun = bSkill1 && m_fSp > 0.0f;
 			m_kCurArrow = isMoved ? kDir : Vector3.zero;
 
+			if (bItemUse && m_kOwnItem != null && !m_isLockItemUse)
+				UseItem();
+			if (kDir != Vector3.zero)
+				m_kNetOldJoyStickVec = kDir;		// 그물을 던질 방향
+
 			kPos = CollisionCheck(kPos);
 			m_kStartNetPos = kPos;
 			transform.localPosition = new Vector3(kPos.x, kPos.y, transform.localPosition.z);
 		}
 		AnimationUpdate(m_kCurArrow);
+		if (iEmoticonId != 0)
+		{
+			m_pEmoticon.SetSprite(EmoticonManager.GetInst().GetEmoticonInfo(iEmoticonId).GetSpriteName(1));
+			m_pEmoticon.gameObject.SetActive(true);
+			m_fEmoticonTime = SHOW_TIME;
+		}
 
 		MapManager.GetInst().CheckPointCheck(this);
 		CheckHP();
@@ -184,10 +214,15 @@ public class Unit : MonoBehaviour
 	// 보낼 쪽(내 캐릭터, 컴퓨터)이 한 틱 움직인 위치를 계산한다 : 벽이면 타일 모서리 방향으로 미끄러지거나 멈춘다
 	public void RecvSingleData(Vector3 kTargetPos, Vector3 kDir, int iDdt)
 	{
-		if (m_isOut || m_bStun || m_isMovingLock || kDir == Vector3.zero)
+		if (m_isOut || m_bStun || m_isMovingLock || kDir == Vector3.zero || IsOnCamouflage())	// 위장은 엎드려 있다
 			return;
+		if (IsOnBuff(Buff.BuffType.CtrlReverseAll_S))
+			kDir = -kDir;
 
-		Vector3 kMove = kDir.normalized * ((m_isRun ? RUN_SPEED : WALK_SPEED) * iDdt / 1000.0f);
+		float fSpeedRate = 1.0f;
+		foreach (Buff pBuff in m_kBuffList)
+			fSpeedRate += pBuff.GetSpeedRate();
+		Vector3 kMove = kDir.normalized * ((m_isRun ? RUN_SPEED : WALK_SPEED) * fSpeedRate * iDdt / 1000.0f);
 		Vector3 kEdge1 = new Vector3(0.41f, 0.3f, 0.0f).normalized;
 		Vector3 kEdge2 = new Vector3(0.41f, -0.3f, 0.0f).normalized;
 		Vector3 kSlide1 = kEdge1 * Vector3.Dot(kMove, kEdge1);
@@ -222,6 +257,8 @@ public class Unit : MonoBehaviour
 			strAni = "win";
 		else if (m_bStun)
 			strAni = "stun";
+		else if (IsOnCamouflage())
+			strAni = "camouflage";
 		else if (kDir != Vector3.zero)
 			strAni = m_isRun ? "run" : "walk";
 
@@ -229,7 +266,8 @@ public class Unit : MonoBehaviour
 	}
 
 	public void SetMovingLock(bool isLock) { m_isMovingLock = isLock; }
-	public void UseEmoticon(Emoticon pEmoticon) { }
+	// 다음 입력에 실어 보내고, 돌아오면 모두의 화면에서 유닛 위에 보인다
+	public void UseEmoticon(Emoticon pEmoticon) { m_iEmoticonId = pEmoticon.GetId(); }
 
 	public float GetHp() { return m_fHp; }
 	public float GetHpMax() { return m_fHpMax; }
@@ -341,12 +379,73 @@ public class Unit : MonoBehaviour
 		m_pLeftIcon.gameObject.SetActive(IsTagger());
 	}
 
-	public virtual void EatItem(Buff pBuff) { }
-	public void AddBuff(Buff pBuff) { }
-	public bool IsOnBuff(Buff.BuffType eType) { return false; }
-	public bool IsOnTransparent() { return false; }
-	public bool IsOnCamouflage() { return false; }
-	public void RemoveTransparent() { }
+	// 아이템을 든다 (하나만)
+	public virtual void EatItem(Buff pBuff)
+	{
+		m_kOwnItem = pBuff;
+		if (this == m_pGameScene.m_pMe)
+		{
+			m_pGameScene.m_pItemUseBtn.transform.GetChild(0).GetComponent<UISprite>().spriteName = "game_item_" + pBuff.GetType();
+			m_pGameScene.StartCoroutine(m_pGameScene.PlayItemEatAni());
+		}
+	}
+
+	// 든 아이템을 쓴다 : 아이템이 버프가 된다
+	void UseItem()
+	{
+		Buff pItem = m_kOwnItem;
+		m_kOwnItem = null;
+		if (this == m_pGameScene.m_pMe)
+			m_pGameScene.m_pItemUseBtn.transform.GetChild(0).GetComponent<UISprite>().spriteName = null;
+		if (Tutorial.GetInst().IsEnable())
+			Tutorial.GetInst().ItemUse(this, pItem);
+		AddBuff(pItem);
+	}
+
+	// 저주는 다른 모든 유닛에게 걸린다 (디버프 방어막이 있으면 막는다)
+	public void AddBuff(Buff pBuff)
+	{
+		if (!pBuff.IsAll())
+		{
+			if (pBuff.m_fDuringTime > 0.0f)
+				m_kBuffList.Add(pBuff);
+			pBuff.Begin();
+			return;
+		}
+
+		foreach (GameObject pCharObj in m_pGameScene.m_kCharList)
+		{
+			Unit pUnit = pCharObj.GetComponent<Unit>();
+			if (pUnit == this || pUnit.m_isOut || pUnit.m_pUser.ReadyItemActive(ReadyItem.ItemType.DefenceDebuff))
+				continue;
+			Buff pCurse = new Buff(pUnit, pBuff.GetType());
+			pCurse.m_fDuringTime = pBuff.m_fDuringTime;
+			pCurse.m_fAmountValue = pBuff.m_fAmountValue;
+			if (pCurse.m_fDuringTime > 0.0f)
+				pUnit.m_kBuffList.Add(pCurse);
+			pCurse.Begin();
+		}
+	}
+
+	public bool IsOnBuff(Buff.BuffType eType)
+	{
+		foreach (Buff pBuff in m_kBuffList)
+			if (pBuff.GetType() == eType)
+				return true;
+		return false;
+	}
+
+	public bool IsOnTransparent() { return IsOnBuff(Buff.BuffType.Transparent); }
+	public bool IsOnCamouflage() { return IsOnBuff(Buff.BuffType.Camouflage); }
+
+	public void RemoveTransparent()
+	{
+		foreach (Buff pBuff in m_kBuffList)
+			if (pBuff.GetType() == Buff.BuffType.Transparent)
+				pBuff.m_fDuringTime = 0.0f;
+		UpdateEffectsTime(0.0f);
+	}
+
 	public List<Buff> GetBuffList() { return m_kBuffList; }
 
 	public void UpdateBuffs(float fDeldu)
@@ -357,10 +456,34 @@ public class Unit : MonoBehaviour
 			if (m_fStunTime <= 0.0f)
 				SetStunTime(0.0f);
 		}
+		UpdateEffectsTime(fDeldu);
 	}
 
-	public void UpdateAllBuffEvent(float fDeldu) { }
-	public void UpdateEffectsTime(float fTime) { }
+	public void UpdateAllBuffEvent(float fDeldu)
+	{
+		foreach (Buff pBuff in m_kBuffList.ToArray())
+			pBuff.Update(fDeldu);
+	}
+
+	// 버프, 이모티콘, 장비 효과의 시간을 흘린다 : 시간이 다 된 것은 사라진다
+	public void UpdateEffectsTime(float fTime)
+	{
+		foreach (Buff pBuff in m_kBuffList.ToArray())
+		{
+			pBuff.m_fDuringTime -= fTime;
+			if (pBuff.m_fDuringTime > 0.0f)
+				continue;
+			m_kBuffList.Remove(pBuff);
+			pBuff.End();
+		}
+
+		m_fEmoticonTime -= fTime;
+		if (m_fEmoticonTime <= 0.0f)
+			m_pEmoticon.gameObject.SetActive(false);
+		m_fEquipShowTime -= fTime;
+		if (m_pEquipEffect != null && m_fEquipShowTime <= 0.0f)
+			m_pEquipEffect.gameObject.SetActive(false);
+	}
 
 	public void SetStunTime(float fTime)
 	{
@@ -371,9 +494,55 @@ public class Unit : MonoBehaviour
 		AnimationUpdate(m_kCurArrow);
 	}
 
-	public void SetLockItemUse(bool isLock) { }
-	public void AddEquipShow(Equipment pEquip) { }
-	public bool RemoveKey() { return false; }
-	public void SetVisible(bool isVisible) { }
-	public void OnAlphaUpdate(float fAlpha) { }
+	public void SetLockItemUse(bool isLock) { m_isLockItemUse = isLock; }
+
+	// 장비 스킬이 발동하면 유닛 위에 장비 효과를 잠시 보여준다
+	public void AddEquipShow(Equipment pEquip)
+	{
+		if (m_pEquipEffect == null)
+		{
+			GameObject pEffect = Instantiate(EffectManager.GetInst().GetEffectObj("equipEffect")) as GameObject;
+			pEffect.transform.parent = transform;
+			pEffect.transform.localPosition = Vector3.zero;
+			m_pEquipEffect = pEffect.GetComponent<game_equipEffect>();
+		}
+		m_pEquipEffect.gameObject.SetActive(true);
+		m_pEquipEffect.RefreshEffect(pEquip);
+		m_pEquipEffect.SetVisible(GetComponent<Renderer>().enabled);
+		m_fEquipShowTime = SHOW_TIME;
+	}
+
+	public bool RemoveKey()
+	{
+		if (m_iKeyCount <= 0)
+			return false;
+		m_iKeyCount--;
+		return true;
+	}
+
+	public void SetVisible(bool isVisible)
+	{
+		foreach (Renderer pRenderer in GetComponentsInChildren<Renderer>(true))
+			pRenderer.enabled = isVisible;
+	}
+
+	public void OnAlphaUpdate(float fAlpha)
+	{
+		foreach (tk2dBaseSprite pSprite in GetComponentsInChildren<tk2dBaseSprite>(true))
+		{
+			Color kColor = pSprite.color;
+			kColor.a = fAlpha;
+			pSprite.color = kColor;
+		}
+	}
+
+	// 내 화면에서 : 투명하거나 다른 부쉬에 숨은 (같은 부쉬라도 위장한) 유닛은 스캐너가 없으면 안 보인다
+	public void RefreshVisible()
+	{
+		Unit pMe = m_pGameScene.m_pMe;
+		bool isInBush = m_iBushGroup != 0 && !MapManager.GetInst().IsTrainMap();
+		bool isHide = IsOnTransparent() || (m_iBushGroup != 0 && (m_iBushGroup != pMe.m_iBushGroup || IsOnCamouflage()));
+		SetVisible(this == pMe || pMe.IsOnBuff(Buff.BuffType.Scanner) || !isHide);
+		OnAlphaUpdate(IsOnTransparent() || isInBush ? 0.5f : m_fAlpha);
+	}
 }

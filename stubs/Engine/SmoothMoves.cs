@@ -1,5 +1,6 @@
 // Stand-in for SmoothMoves (bone animation plug-in): BoneAnimation keeps the clip played (what `show` prints) and
-// whether it plays; nothing is drawn.
+// whether it plays; nothing is drawn, but it has a Renderer on its object, as the plug-in's mesh does (a disabled one
+// hides the clip from `show`).
 using UnityEngine;
 
 namespace SmoothMoves
@@ -19,6 +20,7 @@ namespace SmoothMoves
         public void Rewind() { }
         public void Rewind(string animation) { }
 
-        internal override string Describe() { return m_isPlaying ? "playing " + m_strClip : null; }
+        void Awake() { GetComponent<Renderer>(); }
+        internal override string Describe() { return m_isPlaying && GetComponent<Renderer>().enabled ? "playing " + m_strClip : null; }
     }
 }

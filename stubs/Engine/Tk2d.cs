@@ -1,6 +1,7 @@
 // Stand-in for 2D Toolkit (tk2d): sprites and text meshes keep what is set on them (sprite name, text, color, sorting
-// order); tk2dUIProgressBar keeps its value; the demo follow camera follows its target; tk2dTileMap reads a plain
-// text map, in this form:
+// order) and draw through a Renderer on their object (made when they wake; `show` skips them while it is disabled);
+// tk2dUIProgressBar keeps its value; the demo follow camera follows its target; tk2dTileMap reads a plain text map,
+// in this form:
 //
 // A map is src/Resources/Maps/map/<name>.map (Resources.Load("Maps/map/<name>") gives a template object carrying a
 // tk2dTileMap read from it). Lines:
@@ -61,6 +62,7 @@ public class tk2dBaseSprite : MonoBehaviour
 
     public string spriteName { get { return m_strSpriteName; } }
     public void SetSprite(string name) { m_strSpriteName = name; }
+    void Awake() { GetComponent<Renderer>(); }    // it draws through the Renderer on its object
 
     internal bool IsShown() { return enabled && !GetComponents<Renderer>().Any(r => !r.enabled); }
     internal override string Describe() { return IsShown() && m_strSpriteName != null ? m_strSpriteName : null; }
@@ -76,6 +78,7 @@ public class tk2dTextMesh : MonoBehaviour
     public int SortingOrder;
     public tk2dFontData font;       // with Commit: what a name label (Unit) sets
     public void Commit() { }
+    void Awake() { GetComponent<Renderer>(); }
     internal override string Describe()
     {
         return enabled && !GetComponents<Renderer>().Any(r => !r.enabled) && !string.IsNullOrEmpty(text) ? text : null;

@@ -549,6 +549,13 @@ public class MatchServer
 			
 			jsonShare.Add(jsonOption);
 		}
+
+		// 레디 화면에서 고른 아이템
+		JsonArrayCollection jsonItems = new JsonArrayCollection("itemCsvIds");
+		foreach (ready_itemBtn pItemBtn in GameObject.FindObjectsOfType<ready_itemBtn>())
+			if (pItemBtn.IsSelected())
+				jsonItems.Add(new JsonNumericValue((int)pItemBtn.m_eItemType));
+		jsonShare.Add(jsonItems);
 		
 		jsonRef.Add( jsonShare );
 		root.Add( jsonRef );

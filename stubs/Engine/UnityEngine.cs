@@ -47,6 +47,14 @@ namespace UnityEngine
             if (pObj != null) pObj.transform.root.gameObject.m_isKeepOnLoad = true;
         }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> kList = new List<T>();
+            foreach (GameObject pObj in EngineLoop.Objects())
+                foreach (Component pComp in pObj.m_kComponents)
+                    if (pComp is T && pComp) kList.Add(pComp as T);
+            return kList.ToArray();
+        }
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject pObj in EngineLoop.Objects())

@@ -70,10 +70,19 @@ public static class Scenes
         Hide(pMaker.m_pLoadingPanel, pMaker.m_pOkPanel);
     }
 
-    // The Game scene: the equipment/ready-item explain popups (each back to its queue when its tween ends).
+    // The Game scene: the equipment/ready-item explain popups (each back to its queue when its tween ends), the item
+    // button (its child 0 the held item's icon) and the emoticon toggle, whose panel (m_pChildPanel, holding the table
+    // of Prefabs/emoticonBtn, a button's parent.parent.parent) starts closed.
     static void Game()
     {
         game_sceneMaker pMaker = Maker<game_sceneMaker>();
+        pMaker.m_pItemUseBtn.AddComponent<game_itemUseBtn>();
+        game_emoticonToggleBtn pToggle = pMaker.m_pEmoticonToggleBtn.AddComponent<game_emoticonToggleBtn>();
+        Transform pPanel = pToggle.transform.Find("m_pChildPanel");
+        pToggle.transform.Find("m_pTable").SetParent(pPanel, false);
+        System.Reflection.FieldInfo pContent = typeof(game_emoticonToggleBtn).GetField("m_pTableContent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Object.DestroyImmediate((GameObject)pContent.GetValue(pToggle));
+        pContent.SetValue(pToggle, Resources.Load("Prefabs/emoticonBtn"));
         foreach (GameObject pExplain in pMaker.m_pEquipExplains)
         {
             game_equipExplain pGee = pExplain.AddComponent<game_equipExplain>();
@@ -81,7 +90,7 @@ public static class Scenes
             pExplain.transform.Find("ItemBtn").gameObject.AddComponent<ready_itemBtn>();
             pExplain.GetComponent<TweenPosition>().onFinished.Add(new EventDelegate(pGee, "OnFinished"));
         }
-        Hide(pMaker.m_pResultPanel.gameObject, pMaker.m_pOkPanel, pMaker.m_pTutorialPanel, pMaker.m_pUIExplain, pMaker.m_pScoreBtn);
+        Hide(pMaker.m_pResultPanel.gameObject, pMaker.m_pOkPanel, pMaker.m_pTutorialPanel, pMaker.m_pUIExplain, pMaker.m_pScoreBtn, pPanel.gameObject);
     }
 
     static void Char()

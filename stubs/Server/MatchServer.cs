@@ -6,7 +6,8 @@
 //                           evt:match {srl,brief} to the others; the joiner goes into the first room not started
 //   bc {...}             -> evt:bc {userSrl, data:{...}} to the others
 //   start {share}        -> evt:start {<srl>:{share}} to all, with each user's share ({} for those who sent none)
-//   sync {share}         -> kept as the sender's latest input (the movement message, sent by Unit)
+//   sync {share}         -> kept as the sender's latest input (the movement message, sent by Unit); a press in it
+//                           (itemUse true, emoticonUse not 0) stays in the inputs that follow until a sync relays it
 //   standby              -> once every human has sent it, evt:sync {<srl>:{ddt,share}} every 100 ms to all, with each
 //                           human's latest input; the syncs stop once every human has sent end, or after the
 //                           sync that follows an evt:out leaving one human (who finishes it as a single game)
@@ -34,7 +35,7 @@ public class MatchServer
         public TcpClient Tcp;
         public string Srl;
         public JsonNode Brief, Share, Input;
-        public bool IsStandby, IsEnded;
+        public bool IsStandby, IsEnded, IsPressKept;
         public Room Room;
     }
 
@@ -160,7 +161,13 @@ public class MatchServer
                 foreach (Client o in c.Room.Users) kShares[o.Srl] = new JsonObject { ["share"] = Copy(o.Share) };
                 foreach (Client o in c.Room.Users) Send(o, Msg("evt:start", Copy(kShares)));
                 break;
-            case "sync": c.Input = Copy(pRef?["share"]); break;
+            case "sync":
+                JsonNode pKept = c.IsPressKept ? c.Input : null;
+                c.Input = Copy(pRef?["share"]);
+                if ((bool?)pKept?["itemUse"] == true) c.Input["itemUse"] = true;
+                if (((int?)c.Input["emoticonUse"] ?? 0) == 0 && ((int?)pKept?["emoticonUse"] ?? 0) != 0) c.Input["emoticonUse"] = (int)pKept["emoticonUse"];
+                c.IsPressKept = (bool?)c.Input["itemUse"] == true || ((int?)c.Input["emoticonUse"] ?? 0) != 0;
+                break;
             case "standby":
                 c.IsStandby = true;
                 if (c.Room != null) CheckStandby(c.Room);
@@ -215,6 +222,7 @@ public class MatchServer
         foreach (Client o in pRoom.Users)
             if (o.Input != null) kInputs[o.Srl] = new JsonObject { ["ddt"] = SyncMs, ["share"] = Copy(o.Input) };
         foreach (Client o in pRoom.Users) Send(o, Msg("evt:sync", Copy(kInputs)));
+        foreach (Client o in pRoom.Users) o.IsPressKept = false;
         // once no other human is left the client finishes the round as a single game, after this last sync
         if (pRoom.Users.All(o => o.IsEnded) || pRoom.IsLeft && pRoom.Users.Count < 2) Over(pRoom);
     }

@@ -24,6 +24,8 @@ public abstract class GameTest : IDisposable
             {
                 s_pServer = StandInServer.Start();
                 HttpClient.DefaultProxy = s_kProxy;
+                // the stand-in's sync timer and the sockets' callbacks share the thread pool with the test's busy thread
+                System.Threading.ThreadPool.SetMinThreads(16, 16);
             }
             s_kProxy.Address = new Uri("http://127.0.0.1:" + s_pServer.WebPort);
             return s_pServer;

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // A round on graveyard_map between this player (quick start) and a master that is the test's own socket, with 2 bots.
-public class RoundTests : GameTest
+public partial class RoundTests : GameTest
 {
     class Master : IDisposable
     {

@@ -76,8 +76,6 @@ public class tk2dTextMesh : MonoBehaviour
     public string text = "";
     public Color color = Color.white;
     public int SortingOrder;
-    public tk2dFontData font;       // with Commit: what a name label (Unit) sets
-    public void Commit() { }
     void Awake() { GetComponent<Renderer>(); }
     internal override string Describe()
     {

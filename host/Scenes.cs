@@ -82,6 +82,13 @@ public static class Scenes
             pExplain.GetComponent<TweenPosition>().onFinished.Add(new EventDelegate(pGee, "OnFinished"));
         }
         Hide(pMaker.m_pResultPanel.gameObject, pMaker.m_pOkPanel, pMaker.m_pTutorialPanel, pMaker.m_pUIExplain, pMaker.m_pScoreBtn);
+
+        // The tutorial's marks and arrows, and its panel's notice, guides (hidden) and touch icon.
+        new GameObject("TutorialSceneMaker").AddComponent<game_tutorialMaker>();
+        Transform pTutorial = pMaker.m_pTutorialPanel.transform;
+        pTutorial.Find("noticeBg/Label").GetComponent<UILabel>();
+        pTutorial.Find("touchIcon");
+        Hide(pTutorial.Find("joysticGuider").gameObject, pTutorial.Find("itemGuider").gameObject, pTutorial.Find("skillGuider").gameObject);
     }
 
     static void Char()

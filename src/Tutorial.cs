@@ -100,7 +100,7 @@ internal class Tutorial
 														"\"master\":{" 	+
 															"\"mapName\":\"tuto_map\"," 	+
 															"\"userSequence\":[3]," 	+
-															"\"seed\":7605621" 	+
+															"\"seed\":7605622" 	+	// 이 시드로 Chemi.Random 이 첫 술래로 나(0번)를 뽑는다
 														"}" 	+
 													"}" 	+
 												"}" 	+

@@ -19,6 +19,12 @@ public class slobby_sceneMaker : MonoBehaviour
 		PlayerManager.GetInst().SingleGame = false;		// 사람이 다 나가 혼자 끝낸 게임은 끝났다
 		PlayerManager.GetInst().RefreshStatusBar();
 
+		if (PlayerPrefs.GetInt("tutorial", 0) == 0)		// 처음 로비에 오면 튜토리얼부터 (끝나면 Tutorial.Clear 가 1로)
+		{
+			Tutorial.GetInst().StartTutorial();
+			return;
+		}
+
 		if (m_strLoadedTicket != PlayerManager.GetInst().GetTicket())
 			StartCoroutine(RequestWebPetEquipInfo());
 	}

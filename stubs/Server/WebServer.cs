@@ -61,6 +61,8 @@ public partial class WebServer
         AddEquipPetRoutes();
 
         AddRoomRoutes();
+
+        AddTutorialRoutes();
     }
 
     // Each part of the game adds its requests to m_kIngame in a file of its own.
@@ -69,6 +71,8 @@ public partial class WebServer
     partial void AddEquipPetRoutes();   // WebServer.EquipPet.cs: equipment and pets
 
     partial void AddRoomRoutes();       // WebServer.Room.cs: matchmaking and rewards
+
+    partial void AddTutorialRoutes();   // WebServer.Tutorial.cs: once rewards (the tutorial's)
 
     // Starts Kestrel on 127.0.0.1:port (0 = a free port) and returns the real port.
     public int Start(int port)

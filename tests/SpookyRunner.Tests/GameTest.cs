@@ -87,15 +87,23 @@ public abstract class GameTest : IDisposable
         return "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
     }
 
-    // A first start: the nickname typed into the Login scene registers a new player, who reaches the lobby.
+    // A first start: the nickname typed into the Login scene registers a new player, who reaches the lobby (as one who
+    // has played the tutorial).
     protected static void RegisterNewPlayer(string strNick)
+    {
+        PlayerPrefs.SetInt("tutorial", 1);
+        Register(strNick);
+        RunUntil(() => Application.loadedLevelName == "SLobby" && PlayerManager.GetInst().GetEquipList().Count > 0);
+    }
+
+    // The nickname typed into the Login scene registers a new player.
+    protected static void Register(string strNick)
     {
         Server.ToString();
         EngineLoop.LoadScene("Login");
         RunUntil(() => GameObject.Find("/SceneMaker/m_pInputBg").activeSelf);
         GameObject.Find("/SceneMaker/m_pIdInput").GetComponent<UIInput>().value = strNick;
         GameObject.Find("/SceneMaker").SendMessage("RegistUser");
-        RunUntil(() => Application.loadedLevelName == "SLobby" && PlayerManager.GetInst().GetEquipList().Count > 0);
     }
 
     protected static string Label(string strPath)

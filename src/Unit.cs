@@ -14,7 +14,7 @@ public class Unit : MonoBehaviour
 	const float		RUN_SP_PER_SEC		= 10.0f;	// 질주할 때 초당 드는 SP
 	const float		HP_MAX				= 100.0f;
 	const float		SP_MAX				= 30.0f;
-	const float		TAGGER_HP_PER_SEC	= 5.0f;		// 술래는 시간이 지나면 HP가 줄어든다
+	const float		TAGGER_HP_PER_SEC	= 2.0f;		// 술래는 시간이 지나면 HP가 줄어든다
 	const float		TAG_RANGE			= 0.4f;		// 술래가 이 거리 안에 닿으면 술래가 넘어간다
 	const float		TAG_STUN_TIME		= 2.0f;		// 잡혀서 술래가 된 유닛은 잠시 기절
 	const float		SHOW_TIME			= 2.0f;		// 이모티콘, 장비 효과를 보여주는 시간

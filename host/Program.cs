@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -55,9 +56,17 @@ public static class Program
                 case "call": GameObject.Find("/SceneMaker").SendMessage(strArg, strRest); break;
                 case "tap":
                     GameObject pButton = GameObject.Find(strArg);
+                    string strName = pButton.name;   // [n]: the n-th (from 0) of the siblings with that name
+                    if (strRest != null) pButton = pButton.transform.parent.Cast<Transform>().Where(t => t.name == strName).ElementAt(int.Parse(strRest)).gameObject;
                     BoxCollider[] kColliders = pButton.GetComponents<BoxCollider>();
                     if (kColliders.Length > 0 && !kColliders[0].enabled) Console.WriteLine(strArg + " is disabled");
                     else pButton.SendMessage("OnClick");
+                    break;
+                case "center":
+                    Transform pGrid = GameObject.Find(strArg).transform;
+                    int iChild = int.Parse(strRest);
+                    if (iChild >= pGrid.childCount) Console.WriteLine(strArg + " has no child " + iChild);
+                    else pGrid.GetComponent<UICenterOnChild>().CenterOn(pGrid.GetChild(iChild));
                     break;
                 case "type":
                     if (strArg == "keyboard") { TouchScreenKeyboard.current.text = strRest; TouchScreenKeyboard.current.done = true; }

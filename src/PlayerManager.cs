@@ -943,6 +943,10 @@ public class PlayerManager
 
         // 현재 장착 캐릭터를 임시 백업.
         m_iMountedCharCsvId = int.Parse(pTableUserData["mountCharacterCsvId"].GetValue().ToString());
+        m_strMountPetId = pTableUserData["mountPetId"].GetValue().ToString();
+        m_kMountEquipIdMap.Clear();
+        foreach (JsonObject pSlot in (JsonObjectCollection)pTableUserData["mountEquipIds"]) m_kMountEquipIdMap.Add(int.Parse(pSlot.Name), pSlot.GetValue().ToString());
+        m_iEquipMaxCount = int.Parse(pTableUserData["equipMaxCount"].GetValue().ToString());
 
         User user = new User();
         user.m_isReady = false;

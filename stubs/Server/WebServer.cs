@@ -202,11 +202,13 @@ public partial class WebServer
         return LoginData(player);
     }
 
-    // What ParseLoginData reads (and gem).
+    // What ParseLoginData reads (and gem); mountEquipIds: {"<slotNo>":"<equip _id>"}, as equip/mount sends them.
     static JsonObject LoginData(Player u)
     {
         JsonArray items = new JsonArray();
         foreach (int id in u.Emoticons) items.Add(new JsonObject { ["type"] = 1, ["refId"] = id });
+        JsonObject mountEquips = new JsonObject();
+        foreach (KeyValuePair<int, string> m in u.MountEquips) mountEquips[m.Key.ToString()] = m.Value;
         return new JsonObject
         {
             ["ticket"] = u.Ticket,
@@ -218,7 +220,8 @@ public partial class WebServer
                 ["repeatVictoryCnt"] = u.RepeatVictoryCnt, ["bestRepeatVictoryCnt"] = u.BestRepeatVictoryCnt,
                 ["timeRewardTime"] = u.TimeRewardTime, ["timeRewardCnt"] = u.TimeRewardCnt, ["killCnt"] = u.KillCnt,
                 ["adRewardTime"] = u.AdRewardTime, ["characterGachaCnt"] = u.CharacterGachaCnt,
-                ["mountCharacterCsvId"] = u.MountCharacterCsvId,
+                ["mountCharacterCsvId"] = u.MountCharacterCsvId, ["mountPetId"] = u.MountPetId, ["mountEquipIds"] = mountEquips,
+                ["equipMaxCount"] = StartEquipCount,   // no table gives a bag size; nothing here hands out more than the starting set
             },
             ["items"] = items,
             ["time"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(),

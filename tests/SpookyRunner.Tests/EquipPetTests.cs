@@ -118,6 +118,31 @@ public class EquipPetTests : GameTest
     }
 
     [Fact]
+    public void MountedPetAndItemComeBackAtTheNextStart()
+    {
+        RegisterNewPlayer(UniqueNick());
+        Open("OnPet");
+        Tap(Item(0));
+        Call("UpgradeBtnClick");
+        RunUntil(() => Pm.GetCurPet() != null);
+        Leave();
+        Open("OnEquip");
+        EquipFirstItem();
+        Leave();
+
+        Restart();
+        EngineLoop.LoadScene("Login");
+        RunUntil(() => Application.loadedLevelName == "SLobby" && Pm.GetEquipList().Count > 0);
+        Open("OnPet");
+        Assert.Equal("pet_status_equiped", Item(0).transform.Find("equip").GetComponent<UISprite>().spriteName);
+        Leave();
+        Open("OnEquip");
+        Assert.Equal("equipment_item_1", Find("m_pEquipedSlot/COpen/4").GetComponent<UISprite>().spriteName);
+        Assert.Equal("3 / 3", Label("/SceneMaker/m_pEquipCount"));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void NotEnoughGemOrGoldSendsNothing()
     {
         RegisterNewPlayer(UniqueNick());

@@ -64,6 +64,8 @@ public class slobby_sceneMaker : MonoBehaviour
 
 	public void OpenOkPanel(string strText)
 	{
+		mode_quickStartBtn pQuickStart = FindObjectOfType<mode_quickStartBtn>();	// 모드 씬: 빠른 시작의 매치 접속 실패, 웹 오류 때처럼 로딩을 닫는다
+		if (pQuickStart != null) pQuickStart.m_pLoadingPanel.SetActive(false);
 		m_pOkPanel.SetActive(true);
 		m_pOkPanel.transform.FindChild("Dialog").FindChild("body").GetComponent<UILabel>().text = strText;
 	}

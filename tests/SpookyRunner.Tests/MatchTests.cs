@@ -161,6 +161,7 @@ public class MatchTests : GameTest
         }
         finally { Server.MatchPort = iPort; }
         Assert.Equal(LanguageManager.GetInst().GetText("CONNECT_FAILED"), Label("/SceneMaker/m_pOkPanel/Dialog/body"));
+        Assert.False(GameObject.Find("/SceneMaker/QuickStartBtn/m_pLoadingPanel").activeSelf);
         Assert.Equal("Mode", Application.loadedLevelName);
     }
 }

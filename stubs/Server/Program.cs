@@ -15,6 +15,7 @@ public class StandInServer
     public readonly Tables Tables;
     WebServer m_web;
     internal MatchServer m_match;
+    readonly HashSet<string> m_kPaidReceipts = new HashSet<string>();
 
     StandInServer(string csvDir) { Tables = new Tables(csvDir ?? Tables.FindCsvDir()); }
 
@@ -30,6 +31,11 @@ public class StandInServer
     }
 
     public void Stop() { m_web.Stop(); m_match.Stop(); }
+
+    // A store receipt (its originalJson) paid: only a test's own call marks one; a cash purchase spends it.
+    public void MarkPaid(string strReceipt) { lock (Players) m_kPaidReceipts.Add(strReceipt); }
+
+    internal bool SpendReceipt(string strReceipt) { lock (Players) return m_kPaidReceipts.Remove(strReceipt); }
 
     public void WaitForShutdown() { m_web.WaitForShutdown(); }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the game's web server, shop part: characters (mount, gold gacha, cash buy) and the emoticon market,
 // answered as PlayerManager's ParseCharMountData, ParseShopBuyData, ParseCharBuyData and ParseMarketBuyData read them.
 // Prices come from src/Resources/Csv: const CHARACTER_GACHA_GOLD, character (rate = gacha weight, buyCashGoogle > 0 =
-// sold for cash), item_emoticon (buyGold). A cash purchase needs the store's receipt (inAppPaidObj); it is not checked.
+// sold for cash), item_emoticon (buyGold). A cash purchase needs the store's receipt (inAppPaidObj) that a test's own
+// call has marked paid (StandInServer.MarkPaid); the purchase spends it. Nothing else marks one: unpaid is the answer.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -34,10 +35,11 @@ public partial class WebServer
         u.Gold -= gold;
     }
 
-    static void NeedReceipt(JsonElement p)
+    void NeedReceipt(JsonElement p)
     {
         if (!p.TryGetProperty("inAppPaidObj", out JsonElement receipt) || receipt.ValueKind != JsonValueKind.Object)
             throw new Fail(FailBadRequest, "no receipt");
+        if (!m_server.SpendReceipt(Str(receipt, "originalJson"))) throw new Fail(FailBadRequest, "receipt not paid");
     }
 
     static JsonObject AddCharacter(Player u, int id)

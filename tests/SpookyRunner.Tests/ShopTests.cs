@@ -26,11 +26,19 @@ public class ShopTests : GameTest
         GameObject.Find("/SceneMaker/m_pGrid").GetComponent<UICenterOnChild>().CenterOn(Child("/SceneMaker/m_pGrid", i));
     }
 
-    // The store's receipt of a paid purchase (only a test raises it).
-    static void Paid(string strItemId)
+    // The store's receipt of a purchase (only a test raises it).
+    static void Purchase(string strItemId, string strReceipt)
     {
         StoreEvents.RaiseMarketPurchase(SoomlaStore.GetItem(strItemId), "", new Dictionary<string, string>
-            { { "originalJson", "receipt" }, { "signature", "sig" }, { "orderId", "GPA.1" }, { "purchaseToken", "token" } });
+            { { "originalJson", strReceipt }, { "signature", "sig" }, { "orderId", "GPA.1" }, { "purchaseToken", "token" } });
+    }
+
+    // A paid purchase: its receipt is first marked paid on the server.
+    static void Paid(string strItemId)
+    {
+        string strReceipt = System.Guid.NewGuid().ToString();
+        Server.MarkPaid(strReceipt);
+        Purchase(strItemId, strReceipt);
     }
 
     [Fact]
@@ -81,6 +89,17 @@ public class ShopTests : GameTest
         Assert.Equal(1, Me().Characters[102]);
         Assert.Equal("2/13", Label("UI Root/Panel1/CharCount"));
         Assert.Equal(Text("OK"), Label("/SceneMaker/m_pOkBtn/Label"));
+    }
+
+    [Fact]
+    public void CharPurchaseWithAReceiptNotPaidIsRefused()
+    {
+        Open("OnChar");
+        CenterOn(2);
+        Purchase("char_good_102", "made up");
+        RunUntil(() => GameObject.Find("/SceneMaker/m_pOkPanel").activeSelf);
+        Assert.Equal("캐릭터 구매에 실패했습니다.", Label("/SceneMaker/m_pOkPanel/1/noticeLabel"));
+        Assert.False(Me().Characters.ContainsKey(102));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the game's web server, matchmaking: room/join names the match server (MatchServer.cs) to connect to;
-// room/reward pays a finished round (the end the match server kept under its rewardSrl).
+// room/reward pays a finished round (the end the match server kept under its rewardSrl) and a won round's hidden
+// condition (ccId, a key of the client's HiddenConditionManager) with the character that it pairs with the key.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -9,6 +10,9 @@ namespace StandIn;
 
 public partial class WebServer
 {
+    // HiddenConditionManager's keys -> the character (its m_iRewardId) each one unlocks
+    static readonly Dictionary<int, int> s_kHiddenRewards = new Dictionary<int, int> { [1] = 208, [2] = 206, [3] = 207, [4] = 205, [5] = 208 };
+
     partial void AddRoomRoutes()
     {
         m_kIngame["room/join"] = RoomJoin;
@@ -31,7 +35,8 @@ public partial class WebServer
 
     // p: {srl, [ccId]}. Rank points as the client counts them (User.GameEndSetReward): Csv/rank's points for the rank,
     // the remaining HP, 100 a kill, the SP acquired and 500 a win in a row; a tenth of them in gold. What
-    // PlayerManager.ParseRewardData reads: user {gold, rankPoint, loseCnt, victoryCnt}.
+    // PlayerManager.ParseRewardData reads: user {gold, rankPoint, loseCnt, victoryCnt}, and clearQuest {characters} once
+    // for a hidden character.
     JsonObject RoomReward(Player u, JsonElement p)
     {
         KeyValuePair<string, JsonNode> kEnd;
@@ -57,9 +62,15 @@ public partial class WebServer
         u.RankPoint += iGained;
         u.Gold += iGained / 10;
         u.KillCnt += (int)pEnd["killCnt"];
-        return new JsonObject
+        JsonObject pAnswer = new JsonObject
         {
             ["user"] = new JsonObject { ["gold"] = u.Gold, ["rankPoint"] = u.RankPoint, ["loseCnt"] = u.LoseCnt, ["victoryCnt"] = u.WinCnt },
         };
+        if (iRank == 1 && s_kHiddenRewards.TryGetValue(Int(p, "ccId", 0), out int iHidden) && !u.Characters.ContainsKey(iHidden))
+        {
+            u.Characters[iHidden] = 1;
+            pAnswer["clearQuest"] = new JsonObject { ["characters"] = new JsonArray(new JsonObject { ["characterCsvId"] = iHidden }) };
+        }
+        return pAnswer;
     }
 }

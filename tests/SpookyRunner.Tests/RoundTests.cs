@@ -108,6 +108,34 @@ public partial class RoundTests : GameTest
     }
 
     [Fact]
+    public void AWonRoundThatMeetsAHiddenConditionUnlocksItsCharacter()
+    {
+        using Master pMaster = StartRound();
+        RunUntil(() => MapManager.GetInst().m_pTagger != null);
+        foreach (Unit pUnit in Units.Where(u => u != Me))
+        {
+            pUnit.OffsetHp(-pUnit.GetHp());
+            RunUntil(() => pUnit.m_isOut);
+        }
+        Assert.Equal(1, Me.m_pUser.m_iRank);
+        RunUntil(() => PlayerManager.GetInst().GetGoldAdder() != 0);   // NEVERMONSTERED: bravekid (206)
+        GameObject.Find("/SceneMaker").SendMessage("ExitBtn");
+        RunUntil(() => Application.loadedLevelName == "SLobby");
+        GameObject.Find("/SceneMaker").SendMessage("OnChar");
+        Frames(0.5f);
+        Transform pGrid = GameObject.Find("/SceneMaker/m_pGrid").transform;
+        pGrid.GetComponent<UICenterOnChild>().CenterOn(pGrid.GetChild(10));
+        Assert.Equal(LanguageManager.GetInst().GetText("CHARNAME_206"), Label("/SceneMaker/m_pCharName"));
+        Assert.Equal("2/13", Label("UI Root/Panel1/CharCount"));
+
+        Restart();
+        EngineLoop.LoadScene("Login");
+        RunUntil(() => Application.loadedLevelName == "SLobby");
+        Assert.True(PlayerManager.GetInst().IsExistCharacter(206));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void APlayerWhoLeavesIsPutOutAndTheRoundEndsAsASingleGame()
     {
         Master pMaster = StartRound();

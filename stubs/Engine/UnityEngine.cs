@@ -130,11 +130,6 @@ namespace UnityEngine
             foreach (Component pComp in m_kComponents) if (pComp is T && !pComp.m_isDestroyed) kList.Add(pComp as T);
             return kList.ToArray();
         }
-        public T GetComponentInChildren<T>() where T : class
-        {
-            T[] kFound = GetComponentsInChildren<T>();
-            return kFound.Length > 0 ? kFound[0] : GetComponent<T>();
-        }
         public T[] GetComponentsInChildren<T>() where T : class { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class
         {
@@ -166,12 +161,6 @@ namespace UnityEngine
             foreach (Component pComp in m_kComponents.ToArray())
                 if (pComp is MonoBehaviour && !pComp.m_isDestroyed) Messages.Invoke(pComp, methodName, value);
         }
-        public void BroadcastMessage(string methodName)
-        {
-            SendMessage(methodName);
-            foreach (Transform pChild in transform.Children()) pChild.gameObject.BroadcastMessage(methodName);
-        }
-        public bool CompareTag(string strTag) { return tag == strTag; }
 
         // Finds by path ("/Root/Child", "Name", "A/B"); a missing object is made blank, as the scene would hold it.
         public static GameObject Find(string name)
@@ -251,8 +240,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class { return m_pGameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_pGameObject.GetComponent(type); }
         public T[] GetComponents<T>() where T : class { return m_pGameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() where T : class { return m_pGameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() where T : class { return m_pGameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return m_pGameObject.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string methodName) { m_pGameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_pGameObject.SendMessage(methodName, value); }
@@ -302,8 +289,6 @@ namespace UnityEngine
         {
             return StartCoroutine((IEnumerator)Messages.Invoke(this, methodName, null));
         }
-        public void StopCoroutine(IEnumerator routine) { m_kCoroutines.RemoveAll(c => c.Runs(routine)); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.m_isDone = true; m_kCoroutines.Remove(routine); } }
         public void StopAllCoroutines() { foreach (Coroutine pRoutine in m_kCoroutines) pRoutine.m_isDone = true; m_kCoroutines.Clear(); }
         public static void print(object message) { Debug.Log(message); }
     }
@@ -340,10 +325,6 @@ namespace UnityEngine
             get { return m_pParent == null ? localPosition : m_pParent.position + localPosition; }
             set { localPosition = m_pParent == null ? value : value - m_pParent.position; }
         }
-        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-        public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
-        public Vector3 lossyScale { get { return m_pParent == null ? localScale : Vector3.Scale(m_pParent.lossyScale, localScale); } }
         public Transform root { get { return m_pParent == null ? this : m_pParent.root; } }
         public int childCount { get { return m_kChildren.Count; } }
         public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }
@@ -375,9 +356,6 @@ namespace UnityEngine
             }
             return pCur;
         }
-        public int GetSiblingIndex() { return m_pParent == null ? 0 : m_pParent.m_kChildren.IndexOf(this); }
-        public void SetAsLastSibling() { if (m_pParent != null) { m_pParent.m_kChildren.Remove(this); m_pParent.m_kChildren.Add(this); } }
-        public bool IsChildOf(Transform pParent) { return this == pParent || (m_pParent != null && m_pParent.IsChildOf(pParent)); }
         internal override void DestroyNow() { gameObject.DestroyNow(); }
     }
 
@@ -404,7 +382,6 @@ namespace UnityEngine
             m_pOwner = pOwner;
             if (routine != null) m_kStack.Push(routine); else m_isDone = true;
         }
-        internal bool Runs(IEnumerator routine) { return m_kStack.Contains(routine); }
 
         bool IsReady(EngineLoop.Phase ePhase)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's value types and services (Vector2/3, Quaternion, Color, Mathf, Random, Debug, Time, Input,
+// Stand-in for Unity's value types and services (Vector2/3, Quaternion, Color, Mathf, Debug, Time, Input,
 // Application, Screen, PlayerPrefs, Resources, TextAsset, WWW, and the plain components Camera, Renderer, colliders,
 // ParticleSystem). PlayerPrefs persist to a file; Resources read src/Resources beside the assembly; WWW is a real GET.
 // A `.prefab` is plain text, one game component a line: `Class [field=value ...]`. The words after the class name set
@@ -56,7 +56,6 @@ namespace UnityEngine
         public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-        public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -83,11 +82,6 @@ namespace UnityEngine
             float s = (float)Math.Sin(half);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
         }
-        public static Quaternion Euler(Vector3 e)
-        {
-            return AngleAxis(e.y, Vector3.up) * AngleAxis(e.x, Vector3.right) * AngleAxis(e.z, Vector3.forward);
-        }
-        public Vector3 eulerAngles { get { return new Vector3(0, 0, (float)(Math.Atan2(2 * (w * z + x * y), 1 - 2 * (y * y + z * z)) * 180 / Math.PI)); } }
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -107,8 +101,6 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public static Color black { get { return new Color(0, 0, 0, 1); } }
         public static Color white { get { return new Color(1, 1, 1, 1); } }
-        public static Color red { get { return new Color(1, 0, 0, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public override string ToString() { return "RGBA(" + r.ToString("F2") + ", " + g.ToString("F2") + ", " + b.ToString("F2") + ", " + a.ToString("F2") + ")"; }
     }
 
@@ -125,27 +117,15 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) { return v < min ? min : (v > max ? max : v); }
         public static float Clamp01(float v) { return Clamp(v, 0, 1); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
     }
 
-    public static class Random
-    {
-        static System.Random s_pRandom = new System.Random();
-        public static int Range(int min, int max) { return max <= min ? min : s_pRandom.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)s_pRandom.NextDouble() * (max - min); }
-        public static float value { get { return (float)s_pRandom.NextDouble(); } }
-    }
-
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine(message); }
         public static void LogError(object message) { Console.WriteLine(message); }
     }
 
@@ -154,10 +134,8 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float realtimeSinceStartup { get { return time; } }
         public static float fixedDeltaTime = 0.02f;
-        public static float timeScale = 1;
         public static int frameCount { get; internal set; }
     }
 
@@ -173,7 +151,6 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> s_kDown = new HashSet<KeyCode>();
         public static bool GetKeyDown(KeyCode key) { return s_kDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_kDown.Contains(key); }
     }
 
     public enum SystemLanguage { Korean, English, Japanese, Unknown }
@@ -187,10 +164,9 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static string loadedLevelName { get; internal set; }
         public static bool isQuitting { get; internal set; }
-        public static string lastOpenedURL { get; private set; }
         public static void LoadLevel(string name) { EngineLoop.QueueScene(name); }
         public static void Quit() { isQuitting = true; Debug.Log("Application.Quit"); }
-        public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL " + url); }
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -225,7 +201,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue) { string v; return Values().TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
         public static void SetString(string key, string value) { Set(key, value); }
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
-        public static bool HasKey(string key) { return Values().ContainsKey(key); }
         public static void DeleteAll() { Values().Clear(); Save(); }
         public static void Save()
         {

@@ -232,8 +232,6 @@ public abstract class UITweener : MonoBehaviour
     bool m_isPlaying;
     float m_fDelayLeft;
 
-    public float tweenFactor { get { return m_fFactor; } }
-
     public void PlayForward() { Play(true); }
     public void PlayReverse() { Play(false); }
     public void Play(bool forward)

@@ -1,6 +1,5 @@
 // Stand-in for the services that are not rebuilt: sign-in (UnityEngine.Social and SocialPlatforms, GooglePlayGames,
-// Facebook's FB) reports not signed in and refuses a login; Unity Analytics and Unity Ads record their calls in a static
-// list and send or show nothing. Also the placeholders the game's usings need (Facebook.MiniJSON, Relation) and
+// Facebook's FB) reports not signed in and refuses a login; Unity Analytics and Unity Ads send or show nothing. Also the placeholders the game's usings need (Facebook.MiniJSON, Relation) and
 // IReuseCellData, the interface src/Friend.cs implements.
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         string id { get; }
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 }
@@ -23,7 +21,6 @@ namespace UnityEngine
         sealed class LocalUser : SocialPlatforms.ILocalUser
         {
             public string id { get { return ""; } }
-            public bool authenticated { get { return false; } }
             public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
         }
         static readonly LocalUser s_pUser = new LocalUser();
@@ -47,37 +44,24 @@ namespace GooglePlayGames
 
 namespace UnityEngine.Analytics
 {
-    // Records each call ("CustomEvent name {k=v, ...}") in calls; sends nothing.
+    // Sends nothing.
     public static class Analytics
     {
-        public static readonly List<string> calls = new List<string>();
-
-        public static void SetUserId(string userId) { calls.Add("SetUserId " + userId); }
-        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
-        {
-            List<string> kParts = new List<string>();
-            if (eventData != null) foreach (KeyValuePair<string, object> kPair in eventData) kParts.Add(kPair.Key + "=" + kPair.Value);
-            calls.Add("CustomEvent " + customEventName + " {" + string.Join(", ", kParts) + "}");
-        }
-        public static void Transaction(string productId, decimal amount, string currency, string receiptPurchaseData, string signature)
-        {
-            calls.Add("Transaction " + productId + " " + amount + " " + currency + " " + receiptPurchaseData + " " + signature);
-        }
+        public static void SetUserId(string userId) { }
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData) { }
+        public static void Transaction(string productId, decimal amount, string currency, string receiptPurchaseData, string signature) { }
     }
 }
 
 namespace UnityEngine.Advertisements
 {
-    // Records each call in calls; shows nothing.
+    // Shows nothing.
     public static class Advertisement
     {
         public enum DebugLevel { NONE, ERROR, WARNING, INFO, DEBUG }
-        public static readonly List<string> calls = new List<string>();
-        static DebugLevel s_eDebugLevel = DebugLevel.NONE;
 
-        public static DebugLevel debugLevel { get { return s_eDebugLevel; } set { s_eDebugLevel = value; calls.Add("debugLevel " + value); } }
-        public static bool isInitialized { get; private set; }
-        public static void Initialize(string appId, bool testMode) { isInitialized = true; calls.Add("Initialize " + appId + " " + testMode); }
+        public static DebugLevel debugLevel;
+        public static void Initialize(string appId, bool testMode) { }
     }
 }
 
@@ -88,24 +72,21 @@ public delegate void FacebookDelegate(FBResult result);
 
 public class FBResult
 {
-    public FBResult(string text, string error) { Text = text; Error = error; }
-    public string Text { get; private set; }
+    public FBResult(string error) { Error = error; }
     public string Error { get; private set; }
 }
 
 public static class FB
 {
-    public static bool IsInitialized { get; private set; }
     public static bool IsLoggedIn { get { return false; } }
 
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
     {
-        IsInitialized = true;
         if (onInitComplete != null) onInitComplete();
     }
     public static void Login(string scope = "", FacebookDelegate callback = null)
     {
-        if (callback != null) callback(new FBResult("", "Facebook login is not available"));
+        if (callback != null) callback(new FBResult("Facebook login is not available"));
     }
     public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "",
         string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", string reference = "",

@@ -16,9 +16,7 @@ namespace Soomla.Store
 
     public abstract class VirtualItem
     {
-        protected VirtualItem(string name, string description, string itemId) { Name = name; Description = description; ItemId = itemId; }
-        public string Name { get; private set; }
-        public string Description { get; private set; }
+        protected VirtualItem(string name, string description, string itemId) { ItemId = itemId; }
         public string ItemId { get; private set; }
     }
 
@@ -26,16 +24,13 @@ namespace Soomla.Store
 
     public class PurchaseWithMarket : PurchaseType
     {
-        public PurchaseWithMarket(string productId, double price) { ProductId = productId; Price = price; }
-        public string ProductId { get; private set; }
-        public double Price { get; private set; }
+        public PurchaseWithMarket(string productId, double price) { }
     }
 
     public abstract class PurchasableVirtualItem : VirtualItem
     {
         protected PurchasableVirtualItem(string name, string description, string itemId, PurchaseType purchaseType)
-            : base(name, description, itemId) { PurchaseType = purchaseType; }
-        public PurchaseType PurchaseType { get; private set; }
+            : base(name, description, itemId) { }
     }
 
     public abstract class VirtualGood : PurchasableVirtualItem
@@ -63,9 +58,7 @@ namespace Soomla.Store
 
     public class VirtualCategory
     {
-        public VirtualCategory(string name, List<string> goodItemIds) { Name = name; GoodItemIds = goodItemIds; }
-        public string Name { get; private set; }
-        public List<string> GoodItemIds { get; private set; }
+        public VirtualCategory(string name, List<string> goodItemIds) { }
     }
 
     public static class StoreEvents
@@ -92,7 +85,6 @@ namespace Soomla.Store
     {
         static IStoreAssets s_pAssets;
         public static bool Initialized { get; private set; }
-        public static bool IabServiceStarted { get; private set; }
 
         public static bool Initialize(IStoreAssets storeAssets)
         {
@@ -101,8 +93,8 @@ namespace Soomla.Store
             if (StoreEvents.OnSoomlaStoreInitialized != null) StoreEvents.OnSoomlaStoreInitialized();
             return true;
         }
-        public static void StartIabServiceInBg() { IabServiceStarted = true; }
-        public static void StopIabServiceInBg() { IabServiceStarted = false; }
+        public static void StartIabServiceInBg() { }
+        public static void StopIabServiceInBg() { }
 
         // The declared good with this id; an id the assets lack gets a bare good of that id.
         public static PurchasableVirtualItem GetItem(string itemId)

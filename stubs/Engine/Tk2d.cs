@@ -124,7 +124,7 @@ public class tk2dTileMapData
 namespace tk2dRuntime.TileMap
 {
     public class LayerInfo { public string name; }
-    public class TileInfo { public int intVal; public string stringVal; }
+    public class TileInfo { public int intVal; }
 }
 
 public class tk2dTileMap : MonoBehaviour

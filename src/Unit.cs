@@ -38,7 +38,7 @@ public class Unit : MonoBehaviour
 
 	public Vector3			m_kStartNetPos;
 	public Vector3			m_kStartSinglePos;
-	public Vector3			m_kTargetPos;
+	public Vector3			m_kTargetPos;			// 내 입력이 데려가는 위치 : 놓일 때와 한 걸음마다
 	public Vector3			m_kCurArrow;
 	public Vector3			m_kNetOldJoyStickVec;
 
@@ -106,6 +106,7 @@ public class Unit : MonoBehaviour
 		transform.localPosition = kPos;
 		m_kStartNetPos = kPos;
 		m_kStartSinglePos = kPos;
+		m_kTargetPos = kPos;
 	}
 
 	// 내 입력을 보낸다 : 조이스틱 방향과 그 방향으로 한 틱 움직인 위치
@@ -241,6 +242,7 @@ public class Unit : MonoBehaviour
 			if (kTry != Vector3.zero && MapManager.GetInst().IsWay(iX, iY))
 			{
 				m_kStartSinglePos += kTry;
+				m_kTargetPos = m_kStartSinglePos;
 				return;
 			}
 		}

@@ -146,7 +146,6 @@ public class UIProgressBar : MonoBehaviour
 public class UIGrid : MonoBehaviour
 {
     public float cellWidth = 200;
-    public float cellHeight = 200;
 
     public List<Transform> GetChildList() { return transform.Children().ToList(); }
     // A child the scene lacks is made blank, as Transform.GetChild does.

@@ -16,5 +16,10 @@ namespace Chemi
         {
             return iMax <= iMin ? iMin : m_pRandom.Next(iMin, iMax + 1);
         }
+
+        public static float Range(float fMin, float fMax)
+        {
+            return fMin + (float)m_pRandom.NextDouble() * (fMax - fMin);
+        }
     }
 }

@@ -1,20 +1,18 @@
 namespace Obrazo
 {
     /// <summary>
-    /// 클라이언트 로컬 난수 (최대값 포함)
+    /// 첫 커밋이 쓰는 다른 이름 : 매치 시드로 초기화되는 공용 난수 (Chemi.Random) 로 넘긴다. 최대값 포함.
     /// </summary>
     public static class Random
     {
-        static System.Random m_pRandom = new System.Random();
-
         public static int Range(int iMin, int iMax)
         {
-            return iMax <= iMin ? iMin : m_pRandom.Next(iMin, iMax + 1);
+            return Chemi.Random.Range(iMin, iMax);
         }
 
         public static float Range(float fMin, float fMax)
         {
-            return fMin + (float)m_pRandom.NextDouble() * (fMax - fMin);
+            return Chemi.Random.Range(fMin, fMax);
         }
     }
 }

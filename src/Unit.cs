@@ -180,10 +180,7 @@ public class Unit : MonoBehaviour
 		CheckHP();
 
 		if (this == m_pGameScene.m_pMe)
-		{
-			m_pGameScene.MapObjectTimeStamp(m_fNetDeldu);
 			SendMovingData();
-		}
 	}
 
 	// 서 있는 타일의 맵 오브젝트에 닿고, 다른 오브젝트에서는 떨어진다

@@ -221,6 +221,7 @@ public class game_sceneMaker : MonoBehaviour
 			pUnit.RecvNetPos(new Vector3(posX, posY), new Vector3(dirX, dirY), isSkillOn, isNomalSkillOn, isItemUse, emoticonUse, timestamp);
 			float gapTime = Time.realtimeSinceStartup - startTime;
 		}
+		MapObjectTimeStamp(0.1f);	// 모든 클라이언트가 싱크마다 같은 곳에서 한 번
 
 
 		for(int i=0; i<UserManager.GetInst().GetUserCount(); ++i)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
@@ -54,6 +55,45 @@ public partial class RoundTests : GameTest
         pMaster.Send("standby", "{}");
         RunUntil(() => Application.loadedLevelName == "Game");
         return pMaster;
+    }
+
+    // The round as the human iMe sees it, fed by hand: the same match, start and syncs (the first five without the
+    // joiner's input), at iFrames frames a sync. A line a sync: each unit's position, HP, SP acquired, tagger, out, rank
+    // and held item; the boxes shown.
+    static List<string> PlayRoundAs(int iMe, int iFrames)
+    {
+        Restart();
+        RegisterNewPlayer(UniqueNick());
+        string[] kSrl = { "human0", "human1" };
+        kSrl[iMe] = PlayerManager.GetInst().GetId();
+        MatchServer.GetInst().MsgProcess("{\"api\":\"res:match\",\"ref\":{\"data\":{\"users\":[" + string.Join(",", kSrl.Select((s, i) =>
+            "{\"srl\":\"" + s + "\",\"brief\":{\"_id\":\"H" + i + "\",\"_level\":1,\"country\":\"KR\",\"charInfo\":{\"charId\":100,\"level\":1},\"equipList\":[]}}")) + "]}}}");
+        RunUntil(() => Application.loadedLevelName == "Ready");
+        MatchServer.GetInst().MsgProcess("{\"api\":\"evt:start\",\"ref\":{\"" + kSrl[0] + "\":{\"share\":{\"master\":{\"mapName\":\"graveyard_map\",\"userSequence\":[0,1,2,3],\"seed\":42},\"itemCsvIds\":[]}},\""
+            + kSrl[1] + "\":{\"share\":{\"itemCsvIds\":[100]}}}}");
+        RunUntil(() => Application.loadedLevelName == "Game" && Game.m_pMe != null && Me.GetHp() > 0);
+        foreach (Unit pUnit in Units) pUnit.OffsetHp(20 - pUnit.GetHp());     // a short round
+        Vector2[] kPos = { MapManager.GetInst().GetStartPos(0), MapObj("sp 1").transform.position };    // the joiner stands on an SP tile
+        string[] kInputs = kSrl.Select((s, h) => FormattableString.Invariant($"\"{s}\":{{\"ddt\":100,\"share\":{{\"skill1\":false,\"skill2\":false,\"itemUse\":false,\"emoticonUse\":0,\"pos\":[{kPos[h].x},{kPos[h].y}],\"dir\":[0,0]}}}}")).ToArray();
+        List<string> kRound = new List<string>();
+        for (int i = 0; i < 3000 && !Game.m_isGameOver && !PlayerManager.GetInst().SingleGame; i++)
+        {
+            MatchServer.GetInst().MsgProcess("{\"api\":\"evt:sync\",\"ref\":{" + string.Join(",", kInputs.Take(i < 5 ? 1 : 2)) + "}}");
+            kRound.Add(string.Join(" | ", Units.Select(u => FormattableString.Invariant($"{u.m_pUser.m_strId} {u.m_kStartNetPos.x:F3},{u.m_kStartNetPos.y:F3} {u.GetHp():F2} {u.GetAcquireSp()} {u.IsTagger()} {u.m_isOut} {u.m_pUser.m_iRank} {u.m_kOwnItem?.GetType()}")))
+                + " | boxes " + string.Concat(MapManager.GetInst().m_pMapInst.GetComponentsInChildren<ItemBox_obj>().Select(b => b.IsEnable() ? 1 : 0)));
+            for (int f = 0; f < iFrames; f++) EngineLoop.Frame(FRAME_TIME);
+        }
+        RunUntil(() => Game.m_isGameOver);     // once no human is left, the bots finish it as a single game
+        kRound.Add(string.Join(" ", Units.Select(u => u.m_pUser.m_iRank)));
+        return kRound;
+    }
+
+    [Fact]
+    public void EachHumanPlaysTheSameRound()
+    {
+        List<string> kAsMaster = PlayRoundAs(0, 1), kAsJoiner = PlayRoundAs(1, 3);
+        Assert.True(kAsMaster.Count < 3000);
+        Assert.Equal(kAsMaster, kAsJoiner);
     }
 
     [Fact]

@@ -62,7 +62,6 @@ public class ready_sceneMaker : MonoBehaviour {
 				else SetNoticeText(LanguageManager.GetInst().GetText("WAITINGPLAYERS", m_iStartCount.ToString()));
 
 				if(m_iStartCount == 0)
-					if(UserManager.GetInst().IsRoomMaster())
 						{
 						RealStart();
 						m_isStarted = false;

@@ -5,7 +5,9 @@
 //   match {ticket,brief} -> res:match {data:{users:[{srl,brief}]}} to the joiner (users[0] is the room's master),
 //                           evt:match {srl,brief} to the others; the joiner goes into the first room not started
 //   bc {...}             -> evt:bc {userSrl, data:{...}} to the others
-//   start {share}        -> evt:start {<srl>:{share}} to all, with each user's share ({} for those who sent none)
+//   start {share}        -> kept as the sender's share; once every human in the room has sent one (users[0]'s with the
+//                           master part), evt:start {<srl>:{share}} to all, and each human pays the gold of the ready
+//                           items (Csv/item) in its itemCsvIds
 //   sync {share}         -> kept as the sender's latest input (the movement message, sent by Unit); a press in it
 //                           (itemUse true, emoticonUse not 0) stays in the inputs that follow until a sync relays it
 //   standby              -> once every human has sent it, evt:sync {<srl>:{ddt,share}} every 100 ms to all, with each
@@ -37,6 +39,7 @@ public class MatchServer
         public JsonNode Brief, Share, Input;
         public bool IsStandby, IsEnded, IsPressKept;
         public Room Room;
+        public Player Player;
     }
 
     class Room
@@ -47,13 +50,14 @@ public class MatchServer
     }
 
     readonly Players m_players;
+    readonly Tables m_tables;
     readonly List<Room> m_kRooms = new List<Room>();
     readonly List<Client> m_kClients = new List<Client>();
     // rewardSrl -> the player's srl and the end's ref {rank, remainHp, sec, acquireSp, killCnt}
     public readonly System.Collections.Concurrent.ConcurrentDictionary<string, KeyValuePair<string, JsonNode>> Results = new System.Collections.Concurrent.ConcurrentDictionary<string, KeyValuePair<string, JsonNode>>();
     TcpListener m_listener;
 
-    public MatchServer(Players players) { m_players = players; }
+    public MatchServer(Players players, Tables tables) { m_players = players; m_tables = tables; }
 
     // Listens on 127.0.0.1:port (0 = a free port) and returns the real port.
     public int Start(int port)
@@ -155,11 +159,8 @@ public class MatchServer
                 break;
             case "start":
                 if (c.Room == null || c.Room.IsStarted) break;
-                c.Room.IsStarted = true;
                 c.Share = Copy(pRef?["share"]);
-                JsonObject kShares = new JsonObject();
-                foreach (Client o in c.Room.Users) kShares[o.Srl] = new JsonObject { ["share"] = Copy(o.Share) };
-                foreach (Client o in c.Room.Users) Send(o, Msg("evt:start", Copy(kShares)));
+                CheckStart(c.Room);
                 break;
             case "sync":
                 JsonNode pKept = c.IsPressKept ? c.Input : null;
@@ -197,6 +198,7 @@ public class MatchServer
         Room pRoom = OpenRoom();
         if (pRoom == null) m_kRooms.Add(pRoom = new Room());
         c.Srl = pPlayer.Srl;
+        c.Player = pPlayer;
         c.Brief = Copy(pRef["brief"]);
         c.Room = pRoom;
         pRoom.Users.Add(c);
@@ -206,6 +208,22 @@ public class MatchServer
         Send(c, Msg("res:match", new JsonObject { ["data"] = new JsonObject { ["users"] = kUsers } }));
         foreach (Client o in pRoom.Users)
             if (o != c) Send(o, Msg("evt:match", new JsonObject { ["srl"] = c.Srl, ["brief"] = Copy(c.Brief) }));
+    }
+
+    // Every human has sent start, the master's share among them: the round starts with each one's share and its ready items
+    // are paid for.
+    void CheckStart(Room pRoom)
+    {
+        if (pRoom.IsStarted || pRoom.Users.Any(o => o.Share == null) || pRoom.Users[0].Share["master"] == null) return;
+        pRoom.IsStarted = true;
+        JsonObject kShares = new JsonObject();
+        foreach (Client o in pRoom.Users)
+        {
+            kShares[o.Srl] = new JsonObject { ["share"] = Copy(o.Share) };
+            foreach (JsonNode pId in o.Share["itemCsvIds"]?.AsArray() ?? new JsonArray())
+                lock (m_players) o.Player.Gold -= int.Parse(m_tables.Read("item").First(r => r["id"] == pId.ToString())["gold"]);
+        }
+        foreach (Client o in pRoom.Users) Send(o, Msg("evt:start", Copy(kShares)));
     }
 
     // Every human has sent standby: the syncs start.
@@ -241,7 +259,11 @@ public class MatchServer
         if (pRoom == null || !pRoom.Users.Remove(c)) return;
         foreach (Client o in pRoom.Users) Send(o, Msg("evt:out", new JsonObject { ["outUserSrl"] = c.Srl }));
         pRoom.IsLeft = pRoom.IsStarted;
-        if (pRoom.Users.Count > 0) CheckStandby(pRoom);
+        if (pRoom.Users.Count > 0)
+        {
+            CheckStart(pRoom);
+            CheckStandby(pRoom);
+        }
         else
         {
             Over(pRoom);

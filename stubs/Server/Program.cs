@@ -24,7 +24,7 @@ public class StandInServer
         StandInServer s = new StandInServer(csvDir);
         s.m_web = new WebServer(s);
         s.WebPort = s.m_web.Start(webPort);
-        s.m_match = new MatchServer(s.Players);
+        s.m_match = new MatchServer(s.Players, s.Tables);
         s.MatchPort = s.m_match.Start(matchPort);
         return s;
     }

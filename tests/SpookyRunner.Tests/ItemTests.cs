@@ -160,8 +160,9 @@ public partial class RoundTests
         Assert.Equal("game_emoticon_5", Other.m_pEmoticon.spriteName);
     }
 
+    // ... and are paid for once: the reward's gold shows the price taken.
     [Fact]
-    public void TheReadyItemsSelectedGoIntoTheRound()
+    public void TheReadyItemsSelectedGoIntoTheRoundAndArePaidFor()
     {
         RegisterNewPlayer(UniqueNick());
         GameObject.Find("/SceneMaker").SendMessage("OnPlay");
@@ -172,9 +173,15 @@ public partial class RoundTests
         RunUntil(() => UserManager.GetInst().GetUserCount() == 2);
         GameObject.Find("/SceneMaker/Items/1").SendMessage("OnClick");     // HP +10 %; not Full SP
         GameObject.Find("/SceneMaker/m_pPlayBtn").SendMessage("OnClick");
+        pJoiner.Send("start", "{\"share\":{}}");
+        pJoiner.Send("standby", "{}");
         RunUntil(() => Application.loadedLevelName == "Game" && Game.m_pMe != null && Me.GetHp() > 0);
         Assert.Equal(110, Me.GetHpMax());
         Assert.Equal(0, Me.GetAcquireSp());
         Assert.Empty(Me.m_pUser.m_kReadyItemList);
+
+        Me.OffsetHp(-Me.GetHp());
+        RunUntil(() => PlayerManager.GetInst().GetGoldAdder() != 0);
+        Assert.Equal(5 - 300, PlayerManager.GetInst().GetGoldAdder());     // the reward's gold: 5 won, 300 paid
     }
 }

@@ -90,6 +90,7 @@ public class MatchTests : GameTest
 
         GameObject.Find("/SceneMaker/m_pPlayBtn").SendMessage("OnClick");
         Assert.Equal(1, (int)pOther.Recv("evt:bc")["ref"]["data"]["start"]);
+        pOther.Send("start", "{\"share\":{}}");
         Assert.Equal(LanguageManager.GetInst().GetText("WAITINGPLAYERS", "5"), Label("/SceneMaker/m_pLoadingPanel/1"));
         JsonNode pShare = pOther.Recv("evt:start")["ref"][PlayerManager.GetInst().GetId()]["share"]["master"];
         RunUntil(() => Application.loadedLevelName == "Game");
@@ -99,6 +100,7 @@ public class MatchTests : GameTest
         Assert.Equal(SubUtil.GenerateRandomNick(), UserManager.GetInst().GetUser(2).m_strId);
     }
 
+    // The round starts once both humans have sent start: the master's share sets it up, the joiner's brings its ready item.
     [Fact]
     public void TheJoinerFollowsTheMastersStart()
     {
@@ -108,6 +110,7 @@ public class MatchTests : GameTest
         Frames(0.1f);
         Assert.Equal(UserManager.GetInst().m_pMe.m_strId, Slot(1));
         Assert.False(GameObject.Find("/SceneMaker/m_pPlayBtn").activeSelf);
+        GameObject.Find("/SceneMaker/Items/1").SendMessage("OnClick");     // HP +10 %
 
         pMaster.Send("bc", "{\"start\":1}");
         RunUntil(() => GameObject.Find("/SceneMaker/m_pLoadingPanel").activeSelf);
@@ -115,6 +118,8 @@ public class MatchTests : GameTest
         RunUntil(() => Application.loadedLevelName == "Game");
         Assert.Equal("debug_map", MapManager.GetInst().m_pMap.name);
         Assert.Equal(2, UserManager.GetInst().m_pMe.m_iSequence);
+        RunUntil(() => UserManager.GetInst().m_pMe.m_pUnit != null && UserManager.GetInst().m_pMe.m_pUnit.GetHp() > 0);
+        Assert.Equal(110, UserManager.GetInst().m_pMe.m_pUnit.GetHpMax());
     }
 
     [Fact]

@@ -51,6 +51,7 @@ public partial class RoundTests : GameTest
         Frames(0.5f);
         GameObject.Find("/SceneMaker/QuickStartBtn").SendMessage("OnClick");
         RunUntil(() => Application.loadedLevelName == "Ready");
+        pMaster.Send("bc", "{\"start\":1}");
         pMaster.Send("start", "{\"share\":{\"master\":{\"mapName\":\"graveyard_map\",\"userSequence\":[0,1,2,3],\"seed\":42}}}");
         pMaster.Send("standby", "{}");
         RunUntil(() => Application.loadedLevelName == "Game");

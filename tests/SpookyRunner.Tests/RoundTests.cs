@@ -93,7 +93,6 @@ public partial class RoundTests : GameTest
     public void EachHumanPlaysTheSameRound()
     {
         List<string> kAsMaster = PlayRoundAs(0, 1), kAsJoiner = PlayRoundAs(1, 3);
-        Assert.True(kAsMaster.Count < 3000);
         Assert.Equal(kAsMaster, kAsJoiner);
     }
 

@@ -119,13 +119,13 @@ public class MatchServer
                     int iLength = int.Parse(strRecv.Substring(0, iColon));
                     if (strRecv.Length < iColon + 1 + iLength) break;
                     kRecv.Remove(0, iColon + 1 + iLength);
-                    lock (this) Handle(c, JsonNode.Parse(strRecv.Substring(iColon + 1, iLength)));
+                    lock (m_players) lock (this) Handle(c, JsonNode.Parse(strRecv.Substring(iColon + 1, iLength)));
                 }
             }
         }
         catch (Exception e) when (e is System.IO.IOException || e is SocketException || e is ObjectDisposedException) { }
         catch (Exception e) { Console.WriteLine("match server: a bad message closes the connection: " + e.Message); }
-        lock (this) Out(c);
+        lock (m_players) lock (this) Out(c);   // the players before the rooms, as the web server takes them
     }
 
     static void Send(Client c, JsonObject kMsg)

@@ -152,6 +152,7 @@ public partial class RoundTests : GameTest
     {
         using Master pMaster = StartRound();
         RunUntil(() => MapManager.GetInst().m_pTagger != null);
+        Sync(pMaster, AABB.V2(Other.m_kStartNetPos));     // the other human's unit steps, so its HP is checked
         foreach (Unit pUnit in Units.Where(u => u != Me))
         {
             pUnit.OffsetHp(-pUnit.GetHp());

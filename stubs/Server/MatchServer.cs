@@ -125,7 +125,8 @@ public class MatchServer
         }
         catch (Exception e) when (e is System.IO.IOException || e is SocketException || e is ObjectDisposedException) { }
         catch (Exception e) { Console.WriteLine("match server: a bad message closes the connection: " + e.Message); }
-        lock (m_players) lock (this) Out(c);   // the players before the rooms, as the web server takes them
+        lock (m_players) lock (this) Out(c);   // the players before the rooms, as the web server takes them; Handle and Out
+                                               // read and pay the players under it
     }
 
     static void Send(Client c, JsonObject kMsg)
@@ -189,7 +190,7 @@ public class MatchServer
     {
         if (c.Room != null) return;
         Player pPlayer;
-        lock (m_players) m_players.ByTicket.TryGetValue((string)pRef?["ticket"] ?? "", out pPlayer);
+        m_players.ByTicket.TryGetValue((string)pRef?["ticket"] ?? "", out pPlayer);
         if (pPlayer == null)
         {
             Send(c, Msg("res:match", new JsonObject { ["fail"] = new JsonObject { ["type"] = WebServer.FailBadTicket, ["msg"] = "invalid ticket" } }));
@@ -221,7 +222,7 @@ public class MatchServer
         {
             kShares[o.Srl] = new JsonObject { ["share"] = Copy(o.Share) };
             foreach (JsonNode pId in o.Share["itemCsvIds"]?.AsArray() ?? new JsonArray())
-                lock (m_players) o.Player.Gold -= int.Parse(m_tables.Read("item").First(r => r["id"] == pId.ToString())["gold"]);
+                o.Player.Gold -= int.Parse(m_tables.Read("item").First(r => r["id"] == pId.ToString())["gold"]);
         }
         foreach (Client o in pRoom.Users) Send(o, Msg("evt:start", Copy(kShares)));
     }

@@ -21,6 +21,8 @@ public class CharManager
 		m_kCharGradeMap = new Dictionary<int, CharGradeData>();
 		m_kMaterialGradeMap = new Dictionary<int, MaterialGradeData>();
 		
+		LoadCharacterGradeCsv();
+		LoadMaterialGradeCsv();
 		LoadCharacterCsv();
 	}
 	
@@ -47,7 +49,7 @@ public class CharManager
 				continue;
 			}
 			
-			if ( strElemList[strElemList.Length-1][strElemList[strElemList.Length-1].Length-1] == '\n')
+			if ( strElemList[strElemList.Length-1].EndsWith('\r'))
 			{
 				strElemList[strElemList.Length-1] = strElemList[strElemList.Length-1].Substring(0, strElemList[strElemList.Length-1].Length-1);
 			}
@@ -77,7 +79,7 @@ public class CharManager
 				continue;
 			}
 			
-			if ( strElemList[strElemList.Length-1][strElemList[strElemList.Length-1].Length-1] == '\n')
+			if ( strElemList[strElemList.Length-1].EndsWith('\r'))
 			{
 				strElemList[strElemList.Length-1] = strElemList[strElemList.Length-1].Substring(0, strElemList[strElemList.Length-1].Length-1);
 			}
@@ -105,7 +107,7 @@ public class CharManager
 				continue;
 			}
 			
-			if ( strElemList[strElemList.Length-1][strElemList[strElemList.Length-1].Length-1] == '\n')
+			if ( strElemList[strElemList.Length-1].EndsWith('\r'))
 			{
 				strElemList[strElemList.Length-1] = strElemList[strElemList.Length-1].Substring(0, strElemList[strElemList.Length-1].Length-1);
 			}
@@ -131,7 +133,7 @@ public class CharManager
 				continue;
 			}
 			
-			if ( strElemList[strElemList.Length-1][strElemList[strElemList.Length-1].Length-1] == '\n')
+			if ( strElemList[strElemList.Length-1].EndsWith('\r'))
 			{
 				strElemList[strElemList.Length-1] = strElemList[strElemList.Length-1].Substring(0, strElemList[strElemList.Length-1].Length-1);
 			}
@@ -139,8 +141,8 @@ public class CharManager
 			int iId = int.Parse(strElemList[fieldMap["id"]]);
 			string strResName = strElemList[fieldMap["resName"]];
 			int rate = int.Parse(strElemList[fieldMap["rate"]]);
-			float priceGoogle = float.Parse(strElemList[fieldMap["buyCashGoogle"]]);
-			float priceApple = float.Parse(strElemList[fieldMap["buyCashApple"]]);
+			float priceGoogle = float.Parse(strElemList[fieldMap["buyCashGoogle"]], System.Globalization.CultureInfo.InvariantCulture);
+			float priceApple = float.Parse(strElemList[fieldMap["buyCashApple"]], System.Globalization.CultureInfo.InvariantCulture);
 			Character character = new Character(iId, 1, strResName, string.Empty, string.Empty, 1, 1, 1, null, priceGoogle, priceApple );
 			m_kCharInfoMap[iId] = character;
 		}

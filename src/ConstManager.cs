@@ -38,7 +38,7 @@ public class ConstManager
 				continue;
 			}
 			
-			if ( strElemList[strElemList.Length-1][strElemList[strElemList.Length-1].Length-1] == '\n')
+			if ( strElemList[strElemList.Length-1].EndsWith('\r'))
 			{
 				strElemList[strElemList.Length-1] = strElemList[strElemList.Length-1].Substring(0, strElemList[strElemList.Length-1].Length-1);
 			}

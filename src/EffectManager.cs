@@ -45,11 +45,11 @@ public class EffectManager
 	
 	public Object GetShopEquipAniObj(string name)
 	{
-		if ( !m_kShopObjMap.ContainsKey(name) )
+		if ( !m_kShopObjMap.ContainsKey("pickbox_equip/" + name) )
 		{
-			m_kShopObjMap[name] = Resources.Load("Effects/pickbox_equip/" + name);
+			m_kShopObjMap["pickbox_equip/" + name] = Resources.Load("Effects/pickbox_equip/" + name);
 		}
-		return m_kShopObjMap[name];
+		return m_kShopObjMap["pickbox_equip/" + name];
 	}
 	
 	public Object GetParticleObj(string name)

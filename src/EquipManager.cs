@@ -42,7 +42,7 @@ public class EquipManager
 				continue;
 			}
 			
-			if ( strElemList[strElemList.Length-1][strElemList[strElemList.Length-1].Length-1] == '\n')
+			if ( strElemList[strElemList.Length-1].EndsWith('\r'))
 			{
 				strElemList[strElemList.Length-1] = strElemList[strElemList.Length-1].Substring(0, strElemList[strElemList.Length-1].Length-1);
 			}
@@ -69,7 +69,7 @@ public class EquipManager
 				continue;
 			}
 			
-			if ( strElemList[strElemList.Length-1][strElemList[strElemList.Length-1].Length-1] == '\n')
+			if ( strElemList[strElemList.Length-1].EndsWith('\r'))
 			{
 				strElemList[strElemList.Length-1] = strElemList[strElemList.Length-1].Substring(0, strElemList[strElemList.Length-1].Length-1);
 			}

@@ -117,7 +117,7 @@ class ExpTable
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iKey = int.Parse(field_val[dic["cnt"]]);
@@ -138,7 +138,7 @@ class ExpTable
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iKey = int.Parse(field_val[dic["rank"]]);
@@ -159,7 +159,7 @@ class ExpTable
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iKey = int.Parse(field_val[dic["cnt"]]);
@@ -180,13 +180,13 @@ class ExpTable
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iKey = int.Parse(field_val[dic["level"]]);
             int iValue = int.Parse(field_val[dic["maxExp"]]);
             // Player 레벨업시 지급 하는 랭크 포인트 퍼센티지
-            float fBPERP = float.Parse(field_val[dic["bonusRankPointPer"]]);
+            float fBPERP = float.Parse(field_val[dic["bonusRankPointPer"]], System.Globalization.CultureInfo.InvariantCulture);
 
             PlayerTable kPT;
             kPT = new PlayerTable();
@@ -210,7 +210,7 @@ class ExpTable
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iGrade = SubUtil.Grade2Num(field_val[dic["grade"]]);
@@ -233,7 +233,7 @@ class ExpTable
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iGrade = SubUtil.Grade2Num(field_val[dic["grade"]]);
@@ -262,7 +262,7 @@ class ExpTable
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iPetId = int.Parse(field_val[dic["petId"]]);

@@ -126,7 +126,7 @@ public class LanguageManager {
             if(kFieldStr.Length == 0 || kFieldStr[0].CompareTo(string.Empty) == 0) {
                 continue;
             }
-            if(kFieldStr[kFieldStr.Length - 1][kFieldStr[kFieldStr.Length - 1].Length - 1] == '\n') {
+            if(kFieldStr[kFieldStr.Length - 1].EndsWith('\r')) {
                 kFieldStr[kFieldStr.Length - 1] = kFieldStr[kFieldStr.Length - 1].Substring(0, kFieldStr[kFieldStr.Length - 1].Length - 1);
             }
 

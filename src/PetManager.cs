@@ -44,7 +44,7 @@ public class PetManager
                 continue;
             }
 
-            if ('\n' == lineDatas[lineDatas.Length - 1][lineDatas[lineDatas.Length - 1].Length - 1])
+            if (lineDatas[lineDatas.Length - 1].EndsWith('\r'))
             {
                 lineDatas[lineDatas.Length - 1] = lineDatas[lineDatas.Length - 1].Substring(0, lineDatas[lineDatas.Length - 1].Length - 1);
             }

@@ -671,14 +671,14 @@ public class PlayerManager
 	// PET_CARD_API
 	public bool ParsePetData(string strJsonData)
 	{
-		m_kPetMap.Clear();
-		m_kPetIdMap.Clear();
-
 		JsonTextParser pParser = new JsonTextParser();
 		JsonObjectCollection pReadData = (JsonObjectCollection)pParser.Parse(strJsonData);
 
 		if (SubUtil.FailCheckLog(pReadData))
 			return false;
+
+		m_kPetMap.Clear();
+		m_kPetIdMap.Clear();
 
 		JsonObjectCollection pData = (JsonObjectCollection)pReadData["data"];
 
@@ -724,15 +724,15 @@ public class PlayerManager
 	// EQUIPMENT_CARD_API
 	public bool ParseEquipData(string strJsonData)
 	{
-		m_kEquipedMap.Clear();
-		m_kEquipList.Clear();
-		m_kEquipIdMap.Clear();
-
 		JsonTextParser pParser = new JsonTextParser();
 		JsonObjectCollection pReadData = (JsonObjectCollection)pParser.Parse(strJsonData);
 
 		if (SubUtil.FailCheckLog(pReadData))
 			return false;
+
+		m_kEquipedMap.Clear();
+		m_kEquipList.Clear();
+		m_kEquipIdMap.Clear();
 
 		JsonObjectCollection pData = (JsonObjectCollection)pReadData["data"];
 
@@ -771,8 +771,6 @@ public class PlayerManager
 	// CHARACTER_CARD_API
 	public bool ParseCharacterData(string strJsonData)
 	{
-		m_kCharList.Clear();
-
 		JsonTextParser pParser = new JsonTextParser();
 		JsonObjectCollection pReadData = (JsonObjectCollection)pParser.Parse(strJsonData);
 
@@ -780,6 +778,8 @@ public class PlayerManager
 		{
 			return false;
 		}
+
+		m_kCharList.Clear();
 
 		JsonObjectCollection pData = (JsonObjectCollection)pReadData["data"];
 

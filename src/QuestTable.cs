@@ -86,7 +86,7 @@ class QuestTable
 	{
 		foreach (KeyValuePair<int, string> pair in m_kQuestBestScoreMap)
 		{
-			if (iScore > pair.Key)
+			if (iScore >= pair.Key)
 			{
 				CompleteQuest(m_kQuestBestScoreMap[pair.Key]);
 				break;
@@ -98,7 +98,7 @@ class QuestTable
 	{
 		foreach (KeyValuePair<int, string> pair in m_kQuestTotalScoreMap)
 		{
-			if (iScore > pair.Key)
+			if (iScore >= pair.Key)
 			{
 				CompleteQuest(m_kQuestTotalScoreMap[pair.Key]);
 				break;

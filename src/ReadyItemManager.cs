@@ -33,7 +33,7 @@ public class ReadyItemManager
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iId = int.Parse(field_val[dic[@"id"]]);

@@ -72,7 +72,7 @@ public class ShopManager {
             if (field_val.Length == 0 || field_val[0].CompareTo(string.Empty) == 0)
                 continue;
 
-            if (field_val[field_val.Length - 1][field_val[field_val.Length - 1].Length - 1] == '\n')
+            if (field_val[field_val.Length - 1].EndsWith('\r'))
                 field_val[field_val.Length - 1] = field_val[field_val.Length - 1].Substring(0, field_val[field_val.Length - 1].Length - 1);
 
             int iId = int.Parse(field_val[dic["id"]]);
@@ -81,7 +81,7 @@ public class ShopManager {
             int iRefTableId = int.Parse(field_val[dic["goodRefId"]]);
             int iGoodCnt = int.Parse(field_val[dic["goodCnt"]]);
             int iResType = int.Parse(field_val[dic["buyResourceType"]]);
-            float fPrice = float.Parse(field_val[dic["buyResourceCnt"]]);
+            float fPrice = float.Parse(field_val[dic["buyResourceCnt"]], System.Globalization.CultureInfo.InvariantCulture);
             string strName = field_val[dic["name"]];
             string strTitle = field_val[dic["title"]];
             string strExplain = field_val[dic["explain"]];

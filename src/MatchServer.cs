@@ -15,6 +15,7 @@ public class MatchServer
     private Socket m_kSocket 				= null;
 	private IPEndPoint m_kIpEndPoint		= null;
 	private byte[] m_pRecvData				= null;
+	private Decoder m_kDecoder				= Encoding.UTF8.GetDecoder();
 	private string m_strRecvMsg				= string.Empty;
 	
 	public const 	int		STEP_LOBBY	    = 1;
@@ -458,7 +459,8 @@ public class MatchServer
 		
 			if( iRecvSize > 0 ) {
 			    System.Threading.Monitor.Enter(this);
-				m_strRecvMsg += Encoding.UTF8.GetString( m_pRecvData, 0, iRecvSize );
+				char[] pChars = new char[m_kDecoder.GetCharCount( m_pRecvData, 0, iRecvSize )];
+				m_strRecvMsg += new string( pChars, 0, m_kDecoder.GetChars( m_pRecvData, 0, iRecvSize, pChars, 0 ) );
 			    System.Threading.Monitor.Exit(this);
 				
 			    pSocket.BeginReceive( m_pRecvData, 0, (int)m_pRecvData.Length, SocketFlags.None, new AsyncCallback( OnReceived ), pSocket );

@@ -154,6 +154,33 @@ public class MatchTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
+    // A match server that writes chat as plain UTF-8, cut by TCP inside a character: the chat reads whole, the next one too.
+    [Fact]
+    public void AChatCutInsideACharacterReadsWhole()
+    {
+        TcpListener pListener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        pListener.Start();
+        int iPort = Server.MatchPort;
+        Server.MatchPort = ((System.Net.IPEndPoint)pListener.LocalEndpoint).Port;
+        try { QuickStart(); RunUntil(() => pListener.Pending()); }
+        finally { Server.MatchPort = iPort; }
+        using TcpClient pTcp = pListener.AcceptTcpClient();
+        pListener.Stop();
+        string strBrief = "\"brief\":{\"_id\":\"유령\",\"_level\":1,\"country\":\"KR\",\"charInfo\":{\"charId\":100,\"level\":1},\"equipList\":[]}";
+        System.Func<string, byte[]> Frame = s => Encoding.UTF8.GetBytes(s.Length + ":" + s);
+        pTcp.GetStream().Write(Frame("{\"api\":\"res:match\",\"ref\":{\"data\":{\"users\":[{\"srl\":\"" + PlayerManager.GetInst().GetId() + "\"," + strBrief + "},{\"srl\":\"o\"," + strBrief + "}]}}}"));
+        RunUntil(() => Application.loadedLevelName == "Ready");
+        Frames(0.5f);
+        byte[] kChat = Frame("{\"api\":\"evt:bc\",\"ref\":{\"userSrl\":\"o\",\"data\":{\"chat\":\"안녕\"}}}");
+        int iCut = kChat.Length - 6;    // inside 녕
+        pTcp.GetStream().Write(kChat, 0, iCut);
+        System.Threading.Thread.Sleep(200);
+        pTcp.GetStream().Write(kChat, iCut, kChat.Length - iCut);
+        pTcp.GetStream().Write(Frame("{\"api\":\"evt:bc\",\"ref\":{\"userSrl\":\"o\",\"data\":{\"chat\":\"hi\"}}}"));
+        RunUntil(() => Label("/SceneMaker/m_pChatGrid/3") == "유령 : hi", 5);
+        Assert.Equal("유령 : 안녕", Label("/SceneMaker/m_pChatGrid/2"));
+    }
+
     [Fact]
     public void ConnectionRefusedTellsThePlayer()
     {

@@ -126,7 +126,9 @@ public class MatchServer
 			if( offset > -1 )
 			{
 				string sizeStr = m_strRecvMsg.Substring(0, offset);
-				int recvMsgSize = int.Parse( sizeStr );
+				int recvMsgSize;
+				try { recvMsgSize = int.Parse( sizeStr ); }
+				catch { System.Threading.Monitor.Exit(this); throw; }
 								
 				if( m_strRecvMsg.Length >= sizeStr.Length + recvMsgSize + 1 )
 				{

@@ -77,7 +77,7 @@ public class WServer {
 		{
 			form.AddField(post_arg.Key, post_arg.Value);
 		}
-		WWW www = new WWW(m_strServerIP, form);
+		WWW www = new WWW("http://" + m_strServerIP + "/", form);
 		
 		return www;
 	}

@@ -442,7 +442,7 @@ public class MatchServer
         jsonRef.Add(jsonTicket);
         JsonNumericValue jsonPing 			= new JsonNumericValue("pingSec", m_iPing);
         jsonRef.Add(jsonPing);
-		if( m_strRoomId != string.Empty ) {
+		if( !string.IsNullOrEmpty( m_strRoomId ) ) {
 			JsonStringValue jsonToken 			= new JsonStringValue("token", m_strRoomId);
         	jsonRef.Add(jsonToken);
 		}

@@ -180,6 +180,7 @@ public class MatchServer
 				m_iPing /= 5;
 				MonoBehaviour.print("Ping : " + m_iPing);
 				SendMyInfo();
+				m_iPing = 0;
 			}
 			else 
 			{

@@ -534,8 +534,9 @@ public class MatchServer
 			}
 		
 			// 참가자 수만큼 셔플링
+			System.Random pRandom = new System.Random();
 			for( int i=0; i<iUserCount; ++i ) {
-				int iIndex = new System.Random().Next(iUserIndexList.Count);
+				int iIndex = pRandom.Next(iUserIndexList.Count);
 				iSequenceList.Add(iUserIndexList[iIndex]);
 				iUserIndexList.RemoveAt(iIndex);
 			}
@@ -548,7 +549,7 @@ public class MatchServer
 			jsonOption.Add( new JsonArrayCollection("userSequence", jsonUserSequence) );
 			
 			// 게임 시드
-			int iSeed = new System.Random().Next(9999999);
+			int iSeed = pRandom.Next(9999999);
 			JsonNumericValue jsonSeed	= new JsonNumericValue("seed", iSeed);
 			jsonOption.Add(jsonSeed);
 			

@@ -89,6 +89,9 @@ public class MatchServer
 	public void ExitRoom()
 	{
 		CloseSocket();
+		m_isDisconnected = true;
+		m_strRecvMsg = string.Empty;
+		m_kDecoder.Reset();
 		m_iStep = STEP_LOBBY;
 	}
 	
@@ -459,6 +462,7 @@ public class MatchServer
 		{
 		    Socket pSocket 	= (Socket)ar.AsyncState;
 			int iRecvSize 	= pSocket.EndReceive(ar);
+			if( pSocket != m_kSocket ) return;
 		
 			if( iRecvSize > 0 ) {
 			    System.Threading.Monitor.Enter(this);
@@ -473,7 +477,7 @@ public class MatchServer
 			}
 		}
 		catch {
-			OnDisconnected();
+			if( ar.AsyncState == m_kSocket ) OnDisconnected();
 		}
 	}
 	

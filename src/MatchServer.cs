@@ -15,6 +15,7 @@ public class MatchServer
     private Socket m_kSocket 				= null;
 	private IPEndPoint m_kIpEndPoint		= null;
 	private byte[] m_pRecvData				= null;
+	private Decoder m_kDecoder				= Encoding.UTF8.GetDecoder();
 	private string m_strRecvMsg				= string.Empty;
 	
 	public const 	int		STEP_LOBBY	    = 1;
@@ -88,6 +89,9 @@ public class MatchServer
 	public void ExitRoom()
 	{
 		CloseSocket();
+		m_isDisconnected = true;
+		m_strRecvMsg = string.Empty;
+		m_kDecoder.Reset();
 		m_iStep = STEP_LOBBY;
 	}
 	
@@ -125,7 +129,9 @@ public class MatchServer
 			if( offset > -1 )
 			{
 				string sizeStr = m_strRecvMsg.Substring(0, offset);
-				int recvMsgSize = int.Parse( sizeStr );
+				int recvMsgSize;
+				try { recvMsgSize = int.Parse( sizeStr ); }
+				catch { System.Threading.Monitor.Exit(this); throw; }
 								
 				if( m_strRecvMsg.Length >= sizeStr.Length + recvMsgSize + 1 )
 				{
@@ -177,6 +183,7 @@ public class MatchServer
 				m_iPing /= 5;
 				MonoBehaviour.print("Ping : " + m_iPing);
 				SendMyInfo();
+				m_iPing = 0;
 			}
 			else 
 			{
@@ -439,7 +446,7 @@ public class MatchServer
         jsonRef.Add(jsonTicket);
         JsonNumericValue jsonPing 			= new JsonNumericValue("pingSec", m_iPing);
         jsonRef.Add(jsonPing);
-		if( m_strRoomId != string.Empty ) {
+		if( !string.IsNullOrEmpty( m_strRoomId ) ) {
 			JsonStringValue jsonToken 			= new JsonStringValue("token", m_strRoomId);
         	jsonRef.Add(jsonToken);
 		}
@@ -455,10 +462,12 @@ public class MatchServer
 		{
 		    Socket pSocket 	= (Socket)ar.AsyncState;
 			int iRecvSize 	= pSocket.EndReceive(ar);
+			if( pSocket != m_kSocket ) return;
 		
 			if( iRecvSize > 0 ) {
 			    System.Threading.Monitor.Enter(this);
-				m_strRecvMsg += Encoding.UTF8.GetString( m_pRecvData, 0, iRecvSize );
+				char[] pChars = new char[m_kDecoder.GetCharCount( m_pRecvData, 0, iRecvSize )];
+				m_strRecvMsg += new string( pChars, 0, m_kDecoder.GetChars( m_pRecvData, 0, iRecvSize, pChars, 0 ) );
 			    System.Threading.Monitor.Exit(this);
 				
 			    pSocket.BeginReceive( m_pRecvData, 0, (int)m_pRecvData.Length, SocketFlags.None, new AsyncCallback( OnReceived ), pSocket );
@@ -468,7 +477,7 @@ public class MatchServer
 			}
 		}
 		catch {
-			OnDisconnected();
+			if( ar.AsyncState == m_kSocket ) OnDisconnected();
 		}
 	}
 	
@@ -529,8 +538,9 @@ public class MatchServer
 			}
 		
 			// 참가자 수만큼 셔플링
+			System.Random pRandom = new System.Random();
 			for( int i=0; i<iUserCount; ++i ) {
-				int iIndex = new System.Random().Next(iUserIndexList.Count);
+				int iIndex = pRandom.Next(iUserIndexList.Count);
 				iSequenceList.Add(iUserIndexList[iIndex]);
 				iUserIndexList.RemoveAt(iIndex);
 			}
@@ -543,7 +553,7 @@ public class MatchServer
 			jsonOption.Add( new JsonArrayCollection("userSequence", jsonUserSequence) );
 			
 			// 게임 시드
-			int iSeed = new System.Random().Next(9999999);
+			int iSeed = pRandom.Next(9999999);
 			JsonNumericValue jsonSeed	= new JsonNumericValue("seed", iSeed);
 			jsonOption.Add(jsonSeed);
 			

@@ -88,6 +88,7 @@ public class equip_equipSlot : MonoBehaviour {
     public void RefreshItemScene(EquipmentOwn pEo, State eState) {
         m_pMe = pEo;
         transform.GetChild(1).gameObject.SetActive(false);
+        transform.GetChild(2).gameObject.SetActive(false);
 
         if (pEo == null) {
             GetComponent<UISprite>().spriteName = "equipment_slot_empty";

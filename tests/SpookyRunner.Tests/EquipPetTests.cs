@@ -169,4 +169,15 @@ public class EquipPetTests : GameTest
         Assert.Equal(1, Me.Pets[0].Level);
         Assert.Equal(3, Me.Equips.Count);
     }
+
+    [Fact]
+    public void ASlotRefreshedWithAnotherStateHidesTheOldMarker()
+    {
+        RegisterNewPlayer(UniqueNick());
+        Open("OnEquip");
+        equip_equipSlot pSlot = Item(0).GetComponent<equip_equipSlot>();
+        pSlot.RefreshItemScene(Pm.GetEquipList()[0], equip_equipSlot.State.Selected);
+        pSlot.RefreshItemScene(Pm.GetEquipList()[0], equip_equipSlot.State.None);
+        Assert.False(Item(0).transform.GetChild(2).gameObject.activeSelf);
+    }
 }

@@ -55,14 +55,14 @@ public class market_sceneMaker : MonoBehaviour
 		SoomlaStore.StartIabServiceInBg ();
 	}
 	
-#if UNITY_ANDROID
 	void OnDestroy(){
+#if UNITY_ANDROID
 		SoomlaStore.StopIabServiceInBg ();
+#endif
         StoreEvents.OnSoomlaStoreInitialized -= new StoreEvents.Action(OnSoomlaStoreInitialized);
         StoreEvents.OnMarketPurchase -= OnMarketPurchase;
         StoreEvents.OnMarketPurchaseCancelled -= OnMarketPurchaseCancelled;
 	}
-#endif
 
     public void OnMarketPurchase(PurchasableVirtualItem pvi, string purchaseToken, Dictionary<string, string> payload)
     {
@@ -223,6 +223,7 @@ public class market_sceneMaker : MonoBehaviour
 
     IEnumerator RequestWebMarketBuy(JsonObjectCollection pVerifyData)
     {
+        Emoticon pEmoticon = pVerifyData != null ? EmoticonManager.GetInst().GetEmoticonInfo(0) : m_pSelectedEmoticon;
         JsonObjectCollection pData = new JsonObjectCollection();
 
         if (pVerifyData != null)
@@ -255,8 +256,8 @@ public class market_sceneMaker : MonoBehaviour
             bool bSuccess = PlayerManager.GetInst().ParseMarketBuyData(pMarketBuyReq.text, out iFailedType);
             if (bSuccess)
             {
-                PlayerManager.GetInst().AddEmoticon(m_pSelectedEmoticon.GetId());
-                PlayerManager.GetInst().OffsetGold(-(int)m_pSelectedEmoticon.GetPriceGold());
+                PlayerManager.GetInst().AddEmoticon(pEmoticon.GetId());
+                PlayerManager.GetInst().OffsetGold(-(int)pEmoticon.GetPriceGold());
                 m_pLoadingPanel.SetActive(false);
                 m_pSpecialItem.SetActive(false);
                 OpenOkPanel(LanguageManager.GetInst().GetText("ITEM_BUY_COMPLETE"));

@@ -179,4 +179,16 @@ public class ShopTests : GameTest
         Assert.True(PlayerManager.GetInst().HasEmoticon(0));
         Assert.Equal("market_chinese2", GameObject.Find("/SceneMaker/m_pSalesMan").GetComponent<UISprite>().spriteName);
     }
+
+    [Fact]
+    public void MarketPaidPurchaseAfterBackGivesTheSpecialPack()
+    {
+        Open("OnMarket");
+        Child("/SceneMaker/m_pTable", 0).SendMessage("OnClick");
+        Send("OnBack");     // the pack closed while the store buys it
+        Paid("market_good_001");
+        RunUntil(() => GameObject.Find("/SceneMaker/m_pOkPanel").activeSelf);
+        Assert.Equal(Text("ITEM_BUY_COMPLETE"), Label("/SceneMaker/m_pOkPanel/Dialog/body"));
+        Assert.True(PlayerManager.GetInst().HasEmoticon(0));
+    }
 }

@@ -174,6 +174,8 @@ public class ComUnit : Unit
 						Algorithms.Point kDestPos;
 						int iDistance;
 						Unit pUnit = FindCloserUnit(out pNewPathList, out kDestPos, out iDistance);
+						if (pUnit == null)
+							return;
 						Vector2 dir = AABB.V2(pUnit.m_kStartNetPos - m_kStartNetPos);
 						dir.Normalize();
 						m_kDir = dir;
@@ -953,9 +955,12 @@ public class ComUnit : Unit
 					pPathLenCandidates.Sort();
 					pPathLenCandidates.Reverse();
 
-					pTPos						= kCandDict[pPathLenCandidates[0]];
-					m_kStatePos					= pTPos;
-					eState						= AIState.eAvoid;
+					if (pPathLenCandidates.Count > 0)
+					{
+						pTPos						= kCandDict[pPathLenCandidates[0]];
+						m_kStatePos					= pTPos;
+						eState						= AIState.eAvoid;
+					}
 				}
 			}
 

@@ -325,6 +325,7 @@ public class pet_sceneMaker : MonoBehaviour
 		if (pPetMountReq.error != null)
 		{
 			m_pLoadingPanel.SetActive(false);
+			GameObject.Find("BackBtn").GetComponent<BoxCollider>().enabled = true;
 			
 			OpenOkBox(pPetMountReq.error);
 			PlayerManager.GetInst().WebRequestNetError(pPetMountReq, strApi);
@@ -341,6 +342,7 @@ public class pet_sceneMaker : MonoBehaviour
 			{
 				print("PetMountFail");
 				m_pLoadingPanel.SetActive(false);
+				GameObject.Find("BackBtn").GetComponent<BoxCollider>().enabled = true;
 				
 				OpenOkBox("펫 장착에 실패했습니다.");
 				PlayerManager.GetInst().WebRequestError(pPetMountReq, strApi);

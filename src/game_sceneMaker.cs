@@ -313,7 +313,7 @@ public class game_sceneMaker : MonoBehaviour
 			m_isUserGameEnd = false;
 
 			PlayerManager.GetInst().SingleGame = true;
-			MsgProcess(pRef);
+			m_pMe.SendMovingData();
 		}
 	}
 

@@ -56,6 +56,12 @@ public class mode_quickStartBtn : MonoBehaviour
 		print(jsonData);
 		JsonTextParser pParser = new JsonTextParser();
 		JsonObjectCollection pJsonData = (JsonObjectCollection)pParser.Parse(jsonData);
+		if (SubUtil.FailCheckLog(pJsonData))
+		{
+			m_pLoadingPanel.SetActive(false);
+			m_pSceneMaker.OpenOkPanel(LanguageManager.GetInst().GetText("CONNECT_FAILED"));
+			return;
+		}
 		JsonObjectCollection pData = (JsonObjectCollection)pJsonData["data"];
 		JsonObjectCollection pMatchData = (JsonObjectCollection)pData["room"];
 		string strIP = pMatchData["host"].GetValue().ToString();

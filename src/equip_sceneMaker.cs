@@ -375,6 +375,7 @@ public class equip_sceneMaker : MonoBehaviour
         if (pEquipMountReq.error != null)
         {
             m_pLoadingPanel.SetActive( false );
+            GameObject.Find("BackBtn").GetComponent<BoxCollider>().enabled = true;
 
             OpenOkPanel(null, false, 0, pEquipMountReq.error);
 
@@ -392,6 +393,7 @@ public class equip_sceneMaker : MonoBehaviour
             print("EquipMountFail");
 
             m_pLoadingPanel.SetActive(false);
+            GameObject.Find("BackBtn").GetComponent<BoxCollider>().enabled = true;
             OpenOkPanel(null, false, 0, "장비 장착에 실패했습니다.");
             PlayerManager.GetInst().WebRequestError(pEquipMountReq, strApi);
         }

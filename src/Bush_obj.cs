@@ -1,6 +1,5 @@
 using UnityEngine;
 using SmoothMoves;
-using Obrazo;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Obrazo;
 using SmoothMoves;
 using System;
 using UnityEngine;
@@ -63,8 +62,8 @@ public class ItemBox_obj : ObjBase
         }
         else if (ItemBoxType.Curse == this.m_eBoxType)
         {
-            this.m_fFisrtShowTime = Obrazo.Random.Range(8f, 10f);
-            this.m_fRegeinTime = Obrazo.Random.Range(12f, 15f);
+            this.m_fFisrtShowTime = Chemi.Random.Range(8f, 10f);
+            this.m_fRegeinTime = Chemi.Random.Range(12f, 15f);
             this.m_fOpenTimeMax = 1.25f;
             this.m_strAniName = "obj_debuffbox";
         }

@@ -105,7 +105,7 @@ public class ReadyItem {
             tmpList.Add(Buff.BuffType.Transparent);
             tmpList.Add(Buff.BuffType.Acceleration);
 
-            Int32 iRand = Obrazo.Random.Range(0, tmpList.Count-1);
+            Int32 iRand = Chemi.Random.Range(0, tmpList.Count-1);
 
             Buff pBuff = new Buff(pUnit, tmpList[iRand]);
             pUnit.EatItem(pBuff);

@@ -1,4 +1,3 @@
-using Obrazo;
 using System.Collections.Generic;
 using UnityEngine;
 

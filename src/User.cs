@@ -90,7 +90,7 @@ public class User {
 	
 	public float GetSkillValuePer(Skill.SkillType eSkillType, int iIndex, Unit pTarget)
 	{
-		int iRandom = Obrazo.Random.Range(1, 100);		
+		int iRandom = Chemi.Random.Range(1, 100);		
 		if (  iRandom <= GetSkillValue(eSkillType, 0, pTarget, false) * 100 )
 		{
 			if ( iIndex == 0 || iIndex == 1 )

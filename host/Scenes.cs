@@ -51,7 +51,7 @@ public static class Scenes
     static void Ready()
     {
         ready_sceneMaker pMaker = Maker<ready_sceneMaker>();
-        for (int i = 0; i < 4; i++) pMaker.m_pGrid.GetChild(i).gameObject.AddComponent<char_charSlot>();
+        for (int i = 0; i < Globals.MAX_ROOM_USER; i++) pMaker.m_pGrid.GetChild(i).gameObject.AddComponent<char_charSlot>();
         for (int i = 0; i < 4; i++) pMaker.m_pChatGrid.GetChild(i).GetComponent<UILabel>();
 
         pMaker.m_pPlayBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(pMaker, "Play"));

@@ -400,7 +400,7 @@ public class MapManager
         m_iWallTileId = pTileMap.SpriteCollectionInst.GetSpriteIdByName("wall");
 
         m_kCheckPointIdList.Clear();
-        for(int i = 0; i < 10; i++) {
+        for(int i = 0; i < Globals.MAP_CHECKPOINT_MAX; i++) {
             int iId = pTileMap.SpriteCollectionInst.GetSpriteIdByName("tile_c"+(i+1));
             m_kCheckPointIdList.Add(iId);
         }

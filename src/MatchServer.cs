@@ -50,7 +50,7 @@ public class MatchServer
 									LostPolygon.System.Net.Sockets.SocketType.Stream, LostPolygon.System.Net.Sockets.ProtocolType.Tcp );
 		m_pRecvData		= new byte[20480];
 		m_iStep 		= STEP_LOBBY;
-		m_iPingCheckCount = 5;
+		m_iPingCheckCount = Globals.PING_CHECK_COUNT;
 	}
 	
     private static MatchServer m_pInst = null;
@@ -179,8 +179,8 @@ public class MatchServer
 			if( m_iPingCheckCount <= 0 )
 			{
 				m_isPingCheck = false;
-				m_iPingCheckCount = 5;
-				m_iPing /= 5;
+				m_iPingCheckCount = Globals.PING_CHECK_COUNT;
+				m_iPing /= Globals.PING_CHECK_COUNT;
 				MonoBehaviour.print("Ping : " + m_iPing);
 				SendMyInfo();
 				m_iPing = 0;
@@ -345,7 +345,7 @@ public class MatchServer
 		SubUtil.SetRandomSeed(iSeed);
 		CharManager.GetInst().SetRandomSeed(iSeed);
 
-		int iComCount = 4 - UserManager.GetInst().GetUserCount();
+		int iComCount = Globals.MAX_ROOM_USER - UserManager.GetInst().GetUserCount();
 		
 		for( int i=1; i<=iComCount; ++i )
 		{
@@ -522,7 +522,7 @@ public class MatchServer
 		if( UserManager.GetInst().IsRoomMaster() )
 		{
 			string strMapName 			= m_strMapName;
-			int iUserCount 				= 4;
+			int iUserCount 				= Globals.MAX_ROOM_USER;
         
 			// 시작 옵션, 캐릭터 순번
 			JsonObjectCollection jsonOption 					= new JsonObjectCollection("master");
@@ -533,7 +533,7 @@ public class MatchServer
 			List<int> iUserIndexList = new List<int>();
 			List<int> iSequenceList = new List<int>();
 			
-			for( int i=0; i<4; ++i ) {
+			for( int i=0; i<Globals.MAX_ROOM_USER; ++i ) {
 				iUserIndexList.Add(i);
 			}
 		

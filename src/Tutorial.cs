@@ -1007,11 +1007,11 @@ internal class Tutorial
 	public void Update()
 	{
 		float fTime							= Time.time;
-		if(fTime-m_fMsgTime >= 0.1f)
+		if(fTime-m_fMsgTime >= Globals.NET_DELDU)
 		{
-			while((fTime-m_fMsgTime) > 0.1f)
+			while((fTime-m_fMsgTime) > Globals.NET_DELDU)
 			{
-				m_fMsgTime					+= 0.1f;
+				m_fMsgTime					+= Globals.NET_DELDU;
 			}
 			if(!m_isDelduLock)
 			{

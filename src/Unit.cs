@@ -57,7 +57,7 @@ public class Unit : MonoBehaviour
 	float					m_fStunTime;
 	bool					m_isMovingLock;
 	bool					m_isRun;
-	float					m_fNetDeldu = 0.1f;
+	float					m_fNetDeldu = Globals.NET_DELDU;
 	public bool				m_bItemUsePress;
 	bool					m_isLockItemUse;
 	int						m_iEmoticonId;
@@ -344,7 +344,7 @@ public class Unit : MonoBehaviour
 		if (m_isOut || m_isWin)
 			return;
 
-		OffsetHp(-TAGGER_HP_PER_SEC * 0.1f * (1.0f - m_pUser.GetSkillValue(Skill.SkillType.TagHpReduce, 0, this, false)));
+		OffsetHp(-TAGGER_HP_PER_SEC * Globals.NET_DELDU * (1.0f - m_pUser.GetSkillValue(Skill.SkillType.TagHpReduce, 0, this, false)));
 		CheckHP();
 		if (m_isOut || m_bStun)
 			return;

@@ -176,7 +176,7 @@ public class game_sceneMaker : MonoBehaviour
 		MatchServer.GetInst().m_fGamePlayTime = (float)Time.realtimeSinceStartup;
 
 		var arrayList = new List<int>();
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < Globals.MAX_ROOM_USER; ++i)
 		{
 			if (UserManager.GetInst().GetUser(i) == null)
 				continue;
@@ -221,7 +221,7 @@ public class game_sceneMaker : MonoBehaviour
 			pUnit.RecvNetPos(new Vector3(posX, posY), new Vector3(dirX, dirY), isSkillOn, isNomalSkillOn, isItemUse, emoticonUse, timestamp);
 			float gapTime = Time.realtimeSinceStartup - startTime;
 		}
-		MapObjectTimeStamp(0.1f);	// 모든 클라이언트가 싱크마다 같은 곳에서 한 번
+		MapObjectTimeStamp(Globals.NET_DELDU);	// 모든 클라이언트가 싱크마다 같은 곳에서 한 번
 
 
 		for(int i=0; i<UserManager.GetInst().GetUserCount(); ++i)
@@ -231,7 +231,7 @@ public class game_sceneMaker : MonoBehaviour
 				continue;
 
 			float startTime = Time.realtimeSinceStartup;
-			((ComUnit)pUser.m_pUnit).AIRecvNetPos(0.1f);
+			((ComUnit)pUser.m_pUnit).AIRecvNetPos(Globals.NET_DELDU);
 			float gapTime = Time.realtimeSinceStartup - startTime;
 		}
 
@@ -240,13 +240,13 @@ public class game_sceneMaker : MonoBehaviour
 		{
 			Unit pUnit = UserManager.GetInst().GetUser(i).m_pUnit;
 			if (pUnit)
-				pUnit.UpdateBuffs(0.1f);
+				pUnit.UpdateBuffs(Globals.NET_DELDU);
 		}
 		for(int i=0; i<UserManager.GetInst().GetUserCount(); ++i)
 		{
 			Unit pUnit = UserManager.GetInst().GetUser(i).m_pUnit;
 			if (pUnit)
-				pUnit.UpdateAllBuffEvent(0.1f);
+				pUnit.UpdateAllBuffEvent(Globals.NET_DELDU);
 		}
 
 
@@ -306,7 +306,7 @@ public class game_sceneMaker : MonoBehaviour
 			taggerObj.GetComponent<Unit>().TaggerCheck();
 		}
 
-		TimeStamp(0.1f);
+		TimeStamp(Globals.NET_DELDU);
 		
 		if (m_isUserGameEnd && !PlayerManager.GetInst().SingleGame)
 		{
@@ -321,7 +321,7 @@ public class game_sceneMaker : MonoBehaviour
 	bool m_isUnitAllReady;
 	public void UnitReadyed(Unit pUnit)
 	{
-		int iNeedCnt = 4;
+		int iNeedCnt = Globals.MAX_ROOM_USER;
 
 		if (Tutorial.GetInst().IsEnable())
 			iNeedCnt = 2;

@@ -42,7 +42,7 @@ public class login_sceneMaker : MonoBehaviour
         m_pPanel1.transform.FindChild("buildInfo").GetComponent<UILabel>().text = "Spooky Runner ver " +strVersion +" " + strStage + " Build(" + BuildSequenceNum.sequence + ")";
 
         m_pPanel1.SetActive(false);
-        Screen.SetResolution(1800, 1080, true);
+        Screen.SetResolution(Globals.SCREEN_WIDTH, Globals.SCREEN_HEIGHT, true);
         Application.targetFrameRate = 60;
 
         UnityEngine.Advertisements.Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID", false);

@@ -32,7 +32,7 @@ public class mode_quickStartBtn : MonoBehaviour
 
 		JsonObjectCollection pData = new JsonObjectCollection();
 		pData.Add(new JsonNumericValue("leagueCsvId", 1));
-		pData.Add(new JsonNumericValue("channel", 20));
+		pData.Add(new JsonNumericValue("channel", Globals.CHANNEL_NUMBER));
 
 		string strApi = "room/join";
 		WWW kMatchReq = WServer.GetInst().RequestT(strApi, pData.ToString());

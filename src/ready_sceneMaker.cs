@@ -57,7 +57,7 @@ public class ready_sceneMaker : MonoBehaviour {
 				--m_iStartCount;
 				m_iStartCount = Mathf.Max(0, m_iStartCount);
 
-				if(UserManager.GetInst().GetUserCount() == 4)
+				if(UserManager.GetInst().GetUserCount() == Globals.MAX_ROOM_USER)
 					SetNoticeText(LanguageManager.GetInst().GetText("ROOM_STARTING", m_iStartCount.ToString()));
 				else SetNoticeText(LanguageManager.GetInst().GetText("WAITINGPLAYERS", m_iStartCount.ToString()));
 
@@ -149,7 +149,7 @@ public class ready_sceneMaker : MonoBehaviour {
 		
 		m_pLoadingPanel.SetActive(true);
 
-		if(UserManager.GetInst().GetUserCount() == 4)
+		if(UserManager.GetInst().GetUserCount() == Globals.MAX_ROOM_USER)
 		{
 			m_iStartCount = 3;
 			SetNoticeText(LanguageManager.GetInst().GetText("ROOM_STARTING", m_iStartCount.ToString()));
@@ -162,7 +162,7 @@ public class ready_sceneMaker : MonoBehaviour {
 
 	void GameStart(){
 		//Set Map
-		MatchServer.GetInst().m_strMapName = MapManager.GetInst().ChoiceMap(4);
+		MatchServer.GetInst().m_strMapName = MapManager.GetInst().ChoiceMap(Globals.MAX_ROOM_USER);
 		
 		//Send Start Event
 		MatchServer.GetInst().SendStartMsg();
@@ -228,7 +228,7 @@ public class ready_sceneMaker : MonoBehaviour {
 		m_pPlayBtn.gameObject.SetActive(UserManager.GetInst().IsRoomMaster());
 
 		//Slot Refresh
-		for(int i=0; i<4; ++i)
+		for(int i=0; i<Globals.MAX_ROOM_USER; ++i)
 		{
 			//USER INFO Refresh
 			User pUser = UserManager.GetInst().GetUser(i);

@@ -10,7 +10,7 @@ public class game_emoticonBtn : MonoBehaviour
 	public void InitContent(Emoticon pEmoticon, bool bActive) {
         m_pEmoticon = pEmoticon;
 
-        GetComponent<UISprite>().spriteName = pEmoticon.GetSpriteName(0);
+        GetComponent<UISprite>().spriteName = pEmoticon.GetSpriteName((int)EMOTICON_STATE.IDLE);
 
         m_bActive = bActive;
 

@@ -17,11 +17,11 @@ public class game_equipEffect : MonoBehaviour
 	
 	public void	RefreshEffect( Equipment pEquip )
 	{
-		if ( pEquip.GetEffectTarget() == 0 )
+		if ( pEquip.GetEffectTarget() == Skill.SkillTarget.ME )
 		{
 			m_pBackImg.SetSprite( "game_effect_self" );
 		}
-		else if ( pEquip.GetEffectTarget() == 1 )
+		else if ( pEquip.GetEffectTarget() == Skill.SkillTarget.TARGET )
 		{
 			m_pBackImg.SetSprite( "game_effect_enemy" );
 		}

@@ -187,7 +187,7 @@ public class game_sceneMaker : MonoBehaviour
 		
 		if( arrayList.Contains(104) && arrayList.Contains(205) && arrayList.Contains(140))
 		{
-			HiddenConditionManager.GetInst().SetValue(5, 3);
+			HiddenConditionManager.GetInst().SetValue(HiddenConditionManager.IRONBOY, 3);
 		}
 	}
 
@@ -659,7 +659,7 @@ public class game_sceneMaker : MonoBehaviour
 		}
 		else if (m_pMe.m_isOut == false && iNormalCount == 1)
 		{
-			HiddenConditionManager.GetInst().SetValue(3, (int)(m_pMe.GetHp() + 0.5f));
+			HiddenConditionManager.GetInst().SetValue(HiddenConditionManager.VIKINGRULES, (int)(m_pMe.GetHp() + 0.5f));
 
 			int iGoldAdder, iKillCnt, iDayBonus;
 			m_pMe.m_pUser.GameEndSetReward( m_pMe.m_pUser.m_iRank, out iGoldAdder, out iKillCnt, out iDayBonus);

@@ -765,8 +765,8 @@ public class ComUnit : Unit
 
 		for (int i=0; i<iRecur; ++i)
 		{
-			int iTPiosX = Chemi.Random.Range((int)kMinTilePos.X, (int)kMaxTilePos.X);
-			int iTPiosY = Chemi.Random.Range((int)kMinTilePos.Y, (int)kMaxTilePos.Y);
+			int iTPiosX = Chemi.Random.Range(kMinTilePos.X, kMaxTilePos.X);
+			int iTPiosY = Chemi.Random.Range(kMinTilePos.Y, kMaxTilePos.Y);
 
 			if (MapManager.GetInst().IsWay(iTPiosX, iTPiosY))
 				return new Algorithms.Point(iTPiosX, iTPiosY);

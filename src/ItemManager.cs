@@ -46,7 +46,7 @@ public class ItemManager {
     public ItemManager() {
         m_kItemMap = new Dictionary<string, Object>();
         m_kStoreItemMap = new Dictionary<int, StoreItem>();
-        m_pBuffUI = (Object)Resources.Load("Maps/item/buff_ui");
+        m_pBuffUI = Resources.Load("Maps/item/buff_ui");
 
         // 랜덤박스 초기화
         InitRandomItem();

@@ -470,7 +470,7 @@ public class MatchServer
 				m_strRecvMsg += new string( pChars, 0, m_kDecoder.GetChars( m_pRecvData, 0, iRecvSize, pChars, 0 ) );
 			    System.Threading.Monitor.Exit(this);
 				
-			    pSocket.BeginReceive( m_pRecvData, 0, (int)m_pRecvData.Length, SocketFlags.None, new AsyncCallback( OnReceived ), pSocket );
+			    pSocket.BeginReceive( m_pRecvData, 0, m_pRecvData.Length, SocketFlags.None, new AsyncCallback( OnReceived ), pSocket );
 			}	
 			else {
 				OnDisconnected();
@@ -619,7 +619,7 @@ public class MatchServer
 		MonoBehaviour.print("match connected step" + m_iStep);
 		m_isDisconnected = false;
 		
-		pSocket.BeginReceive( m_pRecvData, 0, (int)m_pRecvData.Length, SocketFlags.None, new AsyncCallback( OnReceived ), pSocket );
+		pSocket.BeginReceive( m_pRecvData, 0, m_pRecvData.Length, SocketFlags.None, new AsyncCallback( OnReceived ), pSocket );
 		m_isPingSendEnable = true;	
 	}
 }

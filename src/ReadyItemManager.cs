@@ -50,7 +50,7 @@ public class ReadyItemManager
     public ReadyItem GetReadyItem(int iId)
     {
         if (iId == 0)
-            return ((ReadyItem)null);
+            return null;
 
         return m_kReadyItemMap[iId];
     }

@@ -173,7 +173,7 @@ public class game_sceneMaker : MonoBehaviour
 	{
 		m_isFirstSyncRecv = true;
 		m_pMe.SendMovingData();
-		MatchServer.GetInst().m_fGamePlayTime = (float)Time.realtimeSinceStartup;
+		MatchServer.GetInst().m_fGamePlayTime = Time.realtimeSinceStartup;
 
 		var arrayList = new List<int>();
 		for (int i = 0; i < Globals.MAX_ROOM_USER; ++i)
@@ -198,10 +198,10 @@ public class game_sceneMaker : MonoBehaviour
 			FirstSyncReceived();
 		}
 		
-		foreach (System.Net.Json.JsonObjectCollection node in (System.Net.Json.JsonCollection)pRef)
+		foreach (System.Net.Json.JsonObjectCollection node in pRef)
 		{
 			var shareOb = (System.Net.Json.JsonObjectCollection)node["share"];
-			GameObject charObj = m_kCharMap[((System.Net.Json.JsonObject)node).Name];
+			GameObject charObj = m_kCharMap[node.Name];
 			Unit pUnit = charObj.GetComponent<Unit>();
 
 			int timestamp = int.Parse(node["ddt"].GetValue().ToString());
@@ -212,11 +212,11 @@ public class game_sceneMaker : MonoBehaviour
 			int emoticonUse = shareOb["emoticonUse"] != null ? int.Parse(shareOb["emoticonUse"].GetValue().ToString()) : 0;
 
 			System.Net.Json.JsonArrayCollection pos = (System.Net.Json.JsonArrayCollection)shareOb["pos"];
-			float posX = float.Parse(((System.Net.Json.JsonCollection)pos)[0].GetValue().ToString());
-			float posY = float.Parse(((System.Net.Json.JsonCollection)pos)[1].GetValue().ToString());
+			float posX = float.Parse(pos[0].GetValue().ToString());
+			float posY = float.Parse(pos[1].GetValue().ToString());
 			System.Net.Json.JsonArrayCollection dir = (System.Net.Json.JsonArrayCollection)shareOb["dir"];
-			float dirX = float.Parse(((System.Net.Json.JsonCollection)dir)[0].GetValue().ToString());
-			float dirY = float.Parse(((System.Net.Json.JsonCollection)dir)[1].GetValue().ToString());
+			float dirX = float.Parse(dir[0].GetValue().ToString());
+			float dirY = float.Parse(dir[1].GetValue().ToString());
 			float startTime = Time.realtimeSinceStartup;
 			pUnit.RecvNetPos(new Vector3(posX, posY), new Vector3(dirX, dirY), isSkillOn, isNomalSkillOn, isItemUse, emoticonUse, timestamp);
 			float gapTime = Time.realtimeSinceStartup - startTime;

@@ -45,7 +45,7 @@ public static class NGUITools
     // The prefab instantiated under parent, at its origin (the copy keeps the "(Clone)" name, as in NGUI).
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
-        GameObject pChild = (GameObject)Object.Instantiate(prefab);
+        GameObject pChild = Object.Instantiate(prefab);
         Place(pChild, parent);
         return pChild;
     }

@@ -54,14 +54,12 @@ public class CharacterOwn {
 
     // 캐릭터 등급의 최대 레벨을 가져온다.
     public Int32 GetMaxLevel() {
-        Int32 iMaxLevel = CharManager.GetInst().GetCharGradeData(GetChar().GetClass()).m_iMaxLevel;
-        return iMaxLevel;
+        return CharManager.GetInst().GetCharGradeData(GetChar().GetClass()).m_iMaxLevel;
     }
 
     // 현재 캐릭터 레벨의 최대 경험치를 가져온다.
     public Int32 GetMaxExp() {
-        Int32 iMaxLevel = ExpTable.GetInst().GetCharLevelMaxExp(m_pChar.GetClass(), m_iLevel);
-        return iMaxLevel;
+        return ExpTable.GetInst().GetCharLevelMaxExp(m_pChar.GetClass(), m_iLevel);
     }
 
     public float GetExpRate(Int32 iExp, Int32 iLevel) {

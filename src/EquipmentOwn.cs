@@ -36,8 +36,7 @@ public class EquipmentOwn {
     }
 
     public Int32 GetMaxLevel() {
-        Int32 iMaxLevel = ExpTable.GetInst().GetEquipMaxLevel(m_pEquip.GetClass());
-        return iMaxLevel;
+        return ExpTable.GetInst().GetEquipMaxLevel(m_pEquip.GetClass());
     }
 
     public Int32 GetSkillShowValue(Int32 iIndex, Skill.SkillType eSkillType) {
@@ -99,7 +98,6 @@ public class EquipmentOwn {
 
     // 업그레이드 가격을 가져온다.
     public Int32 GetUpgradePrice() {
-        Int32 iEquipMaxExp 	= ExpTable.GetInst().GetEquipUpgradeGold(GetEquip().GetClass(), m_iLevel);
-        return iEquipMaxExp;
+        return ExpTable.GetInst().GetEquipUpgradeGold(GetEquip().GetClass(), m_iLevel);
     }
 }

@@ -31,14 +31,12 @@ public class PetManager
         TextAsset textAsset = Resources.Load("Csv/pet") as TextAsset;
         string strText = textAsset.text;
 
-        char[] delimiters = { '\n' };
-        string[] lineList = strText.Split(delimiters);
+        string[] lineList = strText.Split('\n');
 
         Dictionary<string, int> fieldMap = SubUtil.SplitField(lineList[0]);
         for (int index = 1; index < lineList.Length; ++index)
         {
-            char[] split = { ';' };
-            string[] lineDatas = lineList[index].Split(split);
+            string[] lineDatas = lineList[index].Split(';');
             if (0 == lineDatas.Length || 0 == string.Compare(lineDatas[0], string.Empty))
             {
                 continue;

@@ -50,8 +50,7 @@ public class PetOwn {
     }
 
     public Int32 GetMaxLevel() {
-        Int32 iMaxLevel = ExpTable.GetInst().GetPetMaxLevel(m_pPet.GetId());
-        return iMaxLevel;
+        return ExpTable.GetInst().GetPetMaxLevel(m_pPet.GetId());
     }
 
     // 실제로 적용하는 스킬 효과 값을 구해온다.

@@ -110,8 +110,7 @@ public class equip_equipSlot : MonoBehaviour {
             transform.GetChild(4).gameObject.SetActive(true);
             transform.GetChild(4).GetComponent<UISprite>().spriteName = "equipment_item_" + pEo.GetEquip().GetImgId();
             transform.GetChild(4).GetComponent<UISprite>().MakePixelPerfect();
-            bool bbbb = pEo.IsNewBadge();
-            transform.FindChild("newBadge").gameObject.SetActive(bbbb);
+            transform.FindChild("newBadge").gameObject.SetActive(pEo.IsNewBadge());
         }
         GetComponent<UIButton>().normalSprite = GetComponent<UISprite>().spriteName;
 

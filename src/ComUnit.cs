@@ -619,7 +619,7 @@ public class ComUnit : Unit
 			int iPathLen = 3;			//판단 범위
 			int iNumOfcandidate = 5 + 5*m_iDifficultLevel;
 			int iDestTPosX = 0;
-			int iDestTPosX2 = 0;
+			int iDestTPosY = 0;
 
 			//술래의 위치를 구한다
 			List<Algorithms.PathFinderNode> pPathList = null;
@@ -719,8 +719,8 @@ public class ComUnit : Unit
 			if (kCandidateDistance.Count > 0)
 			{
 				iDestTPosX	= kCandidatePos[kCandidateDistance[0]].X;
-				iDestTPosX2	= kCandidatePos[kCandidateDistance[0]].Y;
-				RegistPathPoint(MapManager.GetInst().FindPath(new Algorithms.Point(iOwnPosX, iOwnPosY), new Algorithms.Point(iDestTPosX, iDestTPosX2)));
+				iDestTPosY	= kCandidatePos[kCandidateDistance[0]].Y;
+				RegistPathPoint(MapManager.GetInst().FindPath(new Algorithms.Point(iOwnPosX, iOwnPosY), new Algorithms.Point(iDestTPosX, iDestTPosY)));
 			}
 
 			float fchecktime = Time.realtimeSinceStartup - checkStime;

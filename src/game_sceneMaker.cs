@@ -175,17 +175,17 @@ public class game_sceneMaker : MonoBehaviour
 		m_pMe.SendMovingData();
 		MatchServer.GetInst().m_fGamePlayTime = Time.realtimeSinceStartup;
 
-		var arrayList = new List<int>();
+		var kCharIdList = new List<int>();
 		for (int i = 0; i < Globals.MAX_ROOM_USER; ++i)
 		{
 			if (UserManager.GetInst().GetUser(i) == null)
 				continue;
 
 			Debug.Log(UserManager.GetInst().GetUser(i).m_pCharInfo.GetChar().GetId());
-			arrayList.Add(UserManager.GetInst().GetUser(i).m_pCharInfo.GetChar().GetId());
+			kCharIdList.Add(UserManager.GetInst().GetUser(i).m_pCharInfo.GetChar().GetId());
 		}
 		
-		if( arrayList.Contains(104) && arrayList.Contains(205) && arrayList.Contains(140))
+		if( kCharIdList.Contains(104) && kCharIdList.Contains(205) && kCharIdList.Contains(140))
 		{
 			HiddenConditionManager.GetInst().SetValue(HiddenConditionManager.IRONBOY, 3);
 		}
@@ -204,7 +204,7 @@ public class game_sceneMaker : MonoBehaviour
 			GameObject charObj = m_kCharMap[node.Name];
 			Unit pUnit = charObj.GetComponent<Unit>();
 
-			int timestamp = int.Parse(node["ddt"].GetValue().ToString());
+			int iDdt = int.Parse(node["ddt"].GetValue().ToString());
 
 			bool isSkillOn = bool.Parse(shareOb["skill1"].GetValue().ToString());
 			bool isNomalSkillOn = bool.Parse(shareOb["skill2"].GetValue().ToString());
@@ -218,7 +218,7 @@ public class game_sceneMaker : MonoBehaviour
 			float dirX = float.Parse(dir[0].GetValue().ToString());
 			float dirY = float.Parse(dir[1].GetValue().ToString());
 			float startTime = Time.realtimeSinceStartup;
-			pUnit.RecvNetPos(new Vector3(posX, posY), new Vector3(dirX, dirY), isSkillOn, isNomalSkillOn, isItemUse, emoticonUse, timestamp);
+			pUnit.RecvNetPos(new Vector3(posX, posY), new Vector3(dirX, dirY), isSkillOn, isNomalSkillOn, isItemUse, emoticonUse, iDdt);
 			float gapTime = Time.realtimeSinceStartup - startTime;
 		}
 		MapObjectTimeStamp(Globals.NET_DELDU);	// 모든 클라이언트가 싱크마다 같은 곳에서 한 번
@@ -644,8 +644,8 @@ public class game_sceneMaker : MonoBehaviour
 
 		if (m_pMe == pUnit)
 		{
-			int iGoldAdder, iKillCnt, iDayBonus;
-			pUnit.m_pUser.GameEndSetReward( pUnit.m_pUser.m_iRank , out iGoldAdder, out iKillCnt, out iDayBonus);
+			int iGoldAdder, iRankingPoint, iDayBonus;
+			pUnit.m_pUser.GameEndSetReward( pUnit.m_pUser.m_iRank , out iGoldAdder, out iRankingPoint, out iDayBonus);
 			SetTentColor(Color.black);
 
 			m_pEmoticonToggleBtn.SetActive(false);
@@ -655,14 +655,14 @@ public class game_sceneMaker : MonoBehaviour
 
 			SoundManager.GetSingleton().PlayShot("snd_lose");
 			if( !Tutorial.GetInst().IsEnable())
-				StartCoroutine(ShowGameOverUI(3.0f, false, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iKillCnt));
+				StartCoroutine(ShowGameOverUI(3.0f, false, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iRankingPoint));
 		}
 		else if (m_pMe.m_isOut == false && iNormalCount == 1)
 		{
 			HiddenConditionManager.GetInst().SetValue(HiddenConditionManager.VIKINGRULES, (int)(m_pMe.GetHp() + 0.5f));
 
-			int iGoldAdder, iKillCnt, iDayBonus;
-			m_pMe.m_pUser.GameEndSetReward( m_pMe.m_pUser.m_iRank, out iGoldAdder, out iKillCnt, out iDayBonus);
+			int iGoldAdder, iRankingPoint, iDayBonus;
+			m_pMe.m_pUser.GameEndSetReward( m_pMe.m_pUser.m_iRank, out iGoldAdder, out iRankingPoint, out iDayBonus);
 			SetTentColor(Color.black);
 
 			if (!Tutorial.GetInst().IsEnable())
@@ -670,7 +670,7 @@ public class game_sceneMaker : MonoBehaviour
 
 			SoundManager.GetSingleton().PlayShot("snd_win");
 			if (!Tutorial.GetInst().IsEnable())
-				StartCoroutine(ShowGameOverUI(3.0f, true, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iKillCnt));
+				StartCoroutine(ShowGameOverUI(3.0f, true, m_pMe.m_pUser.m_iRank, (int)m_pMe.GetHp(), m_pMe.GetAcquireSp(), m_pMe.m_iKillCount, iDayBonus, iRankingPoint));
 			else
 				Tutorial.GetInst().GameResult();
 		}

@@ -128,7 +128,7 @@ public class TutorialTests : GameTest
 
         GameObject.Find("/SceneMaker").SendMessage("ExitBtn");
         RunUntil(() => Application.loadedLevelName == "SLobby" && PlayerManager.GetInst().GetEquipList().Count > 0);
-        Assert.Equal(SubUtil.GetCommaNum(1000 + StandIn.WebServer.OnceRewardGold), Label("PlayerStatus/GoldLabel"));
+        Assert.Equal(SubUtil.GetCommaNum(StandIn.WebServer.StartGold + StandIn.WebServer.OnceRewardGold), Label("PlayerStatus/GoldLabel"));
         Assert.Equal(1, PlayerPrefs.GetInt("tutorial", 0));
 
         Restart();

@@ -233,7 +233,7 @@ public class login_sceneMaker : MonoBehaviour
         if (strNick != String.Empty)
             pData.Add(new JsonStringValue("name", strNick));
 
-        pData.Add(new JsonNumericValue("ver", 14));
+        pData.Add(new JsonNumericValue("ver", Globals.CLIENT_VERSION));
 
         WWW pUserRegistReq = WServer.GetInst().Request(strApi, pData.ToString());
         yield return pUserRegistReq;
@@ -360,7 +360,7 @@ public class login_sceneMaker : MonoBehaviour
         pData.Add(new JsonStringValue("channelRefId", PlayerManager.GetInst().ChannelId));
         pData.Add(new JsonStringValue("lang", LanguageManager.GetInst().GetBaseLanguage()));
 
-        pData.Add(new JsonNumericValue("ver", 14));
+        pData.Add(new JsonNumericValue("ver", Globals.CLIENT_VERSION));
 
         string strApi = "login";
         WWW pLoginReq = WServer.GetInst().Request(strApi, pData.ToString());
